@@ -1,0 +1,45 @@
+using System;
+using System.Xml.Serialization;
+using System.Runtime.InteropServices;
+
+namespace LanraBex.GG.PlayerControl
+{
+    [Serializable, ComVisible(true), StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Ansi)]
+    public struct EC_INFO_S
+    {
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 48)]
+        public Byte[] szECCode;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+        public Byte[] szECName;
+        public UInt32 ulECType;
+        public UInt32 ulChannum;
+        public UInt32 ulIsMulticast;
+        public Int32 lTemperatureMax;
+        public Int32 lTemperatureMin;
+        public UInt32 ulEnableAlarm;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 48)]
+        public Byte[] szOrgCode;
+        public UInt32 ulTimeSyncMode;
+        public Int32 lTimeZone;
+        public UInt32 ulLanguage;
+        public UInt32 ulEnableLocalCache;
+        public UInt32 ulEncodeSet;
+        /* just for vx500 or ec2000*/
+        public UInt32 ulStandard;
+        public UInt32 ulAudioinSource;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 48)]
+        public Byte[] szAudioCommCode;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 48)]
+        public Byte[] szAudioBroadcastCode;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+        public Byte[] szDevPasswd;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 384)]
+        public Byte[] szDevDesc;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+        public Byte[] szECIPAddr;
+        public UInt32 ulIsECOnline;
+        /* for futher usage */
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 96)]
+        public Byte[] szReserve;
+    }
+}
