@@ -1,4 +1,3 @@
-using LanraBex.GG.Common;
 
 namespace LanraBex.GG.PlayerControl
 {

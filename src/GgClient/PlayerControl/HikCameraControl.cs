@@ -515,11 +515,11 @@ namespace LanraBex.GG.PlayerControl
                     totalRow = rspPageInfo.ulTotalRowNum;
                     for (var j = 0; j < rspPageInfo.ulRowNum; j++)
                     {
-                        var bb = new IntPtr(recordFileInfos.ToInt32() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * j);
+                        var bb = new IntPtr(recordFileInfos.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * j);
                         var aa = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(bb, typeof(RECORD_FILE_INFO_S));
                         result.Add(new RecordFileInfo()
                         {
-                            Name = Encoding.Default.GetString(aa.szFileName),
+                            Name = Encoding.Default.GetString(aa.szFileName).Trim('\0'),
                             BeginTime = DateTime.Parse(Encoding.Default.GetString(aa.szStartTime)),
                             EndTime = DateTime.Parse(Encoding.Default.GetString(aa.szEndTime)),
                             FileSize = (int)aa.ulSize
@@ -1992,7 +1992,7 @@ namespace LanraBex.GG.PlayerControl
                     totalRow = rspPageInfo.ulTotalRowNum;
                     for (var j = 0; j < rspPageInfo.ulRowNum; j++)
                     {
-                        var recordPtr = new IntPtr(recordFileInfos.ToInt32() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * j);
+                        var recordPtr = new IntPtr(recordFileInfos.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * j);
                         var record = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(recordPtr, typeof(RECORD_FILE_INFO_S));
                         result.Add(record);
                     }
@@ -2333,7 +2333,7 @@ namespace LanraBex.GG.PlayerControl
         public override bool Equals(object obj)
         {
 
-            var acq = obj as CameraControl;
+            var acq = obj as HikCameraControl;
             if (acq == null)
             {
                 return false;

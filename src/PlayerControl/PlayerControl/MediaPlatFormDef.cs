@@ -177,4 +177,14 @@ namespace LanraBex.GG.PlayerControl
         public uint ulTranType;
         public uint ulEnableJitterBuff;
     };
+
+    /// <summary>
+    /// 区域范围(左上角与右下角)
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct AREA_SCOPE_S
+    {
+        public XP_POINT_S stTopLeft;
+        public XP_POINT_S stBottomRight;
+    };
 }

@@ -130,4 +130,39 @@ namespace LanraBex.GG.PlayerControl
         SUBSCRIBE_PUSH_TYPE_MAX = 3,
         SUBSCRIBE_PUSH_TYPE_INVALID
     };
+
+    /// <summary>
+    /// 回放播放状态(速度), 与 PlaySpeed 一一对应
+    /// </summary>
+    public enum XP_PLAY_STATUS_E
+    {
+        XP_PLAY_STATUS_16_BACKWARD = 0,
+        XP_PLAY_STATUS_8_BACKWARD,
+        XP_PLAY_STATUS_4_BACKWARD,
+        XP_PLAY_STATUS_2_BACKWARD,
+        XP_PLAY_STATUS_1_BACKWARD,
+        XP_PLAY_STATUS_HALF_BACKWARD,
+        XP_PLAY_STATUS_QUARTER_BACKWARD,
+        XP_PLAY_STATUS_QUARTER_FORWARD,
+        XP_PLAY_STATUS_HALF_FORWARD,
+        XP_PLAY_STATUS_1_FORWARD,
+        XP_PLAY_STATUS_2_FORWARD,
+        XP_PLAY_STATUS_4_FORWARD,
+        XP_PLAY_STATUS_8_FORWARD,
+        XP_PLAY_STATUS_16_FORWARD
+    };
+
+    /// <summary>
+    /// 解码后的图像数据
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct XP_PICTURE_DATA_S
+    {
+        public IntPtr pucData;
+        public uint ulDataLen;
+        public uint ulPictureFormat;
+        public uint ulHeight;
+        public uint ulWidth;
+        public Int64 dlRenderTime;
+    };
 }

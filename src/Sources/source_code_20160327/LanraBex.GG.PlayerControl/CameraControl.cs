@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using System.IO;
-using LanraBex.GG.Helper;
 using LanraBex.GG.PlayerControl.HikVision;
 
 namespace LanraBex.GG.PlayerControl
@@ -1387,8 +1386,8 @@ namespace LanraBex.GG.PlayerControl
 						LogProvider.LogDebug("正在停止海康回放视频...", null);
 						if (this.playBackLInstanceForHik != -1)
 						{
-							int ret = HikVisionSDK.HikPt_StopPlayBack(this.playBackLInstanceForHik);
-							if (ret == 0)
+							int stopRet = HikVisionSDK.HikPt_StopPlayBack(this.playBackLInstanceForHik);
+							if (stopRet == 0)
 							{
 								resultMessage = new ResultMessage()
 								{
@@ -1521,7 +1520,7 @@ namespace LanraBex.GG.PlayerControl
 					tmp = retPageInfo.ulTotalRowNum;
 					for (int i = 0; (long)i < (long)((ulong)retPageInfo.ulRowNum); i++)
 					{
-						IntPtr addPot = new IntPtr(pOutRecordList.ToInt32() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * i);
+						IntPtr addPot = new IntPtr(pOutRecordList.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * i);
 						RECORD_FILE_INFO_S tmpRecordFileInfo = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(addPot, typeof(RECORD_FILE_INFO_S));
 						retList.Add(tmpRecordFileInfo);
 					}
@@ -1974,11 +1973,11 @@ namespace LanraBex.GG.PlayerControl
 						tmp = retPageInfo.ulTotalRowNum;
 						for (int i = 0; (long)i < (long)((ulong)retPageInfo.ulRowNum); i++)
 						{
-							IntPtr addPot = new IntPtr(pOutRecordList.ToInt32() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * i);
+							IntPtr addPot = new IntPtr(pOutRecordList.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * i);
 							RECORD_FILE_INFO_S tmpRecordFileInfo = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(addPot, typeof(RECORD_FILE_INFO_S));
 							retList.Add(new RecordFileInfo
 							{
-								Name = Encoding.Default.GetString(tmpRecordFileInfo.szFileName),
+								Name = Encoding.Default.GetString(tmpRecordFileInfo.szFileName).Trim('\0'),
 								BeginTime = DateTime.Parse(Encoding.Default.GetString(tmpRecordFileInfo.szStartTime)),
 								EndTime = DateTime.Parse(Encoding.Default.GetString(tmpRecordFileInfo.szEndTime)),
 								FileSize = (int)tmpRecordFileInfo.ulSize

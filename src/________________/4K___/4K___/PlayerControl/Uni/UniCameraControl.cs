@@ -1,4 +1,3 @@
-using LanraBex.GG.PlayerControl.Uni;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -253,6 +252,8 @@ namespace LanraBex.GG.PlayerControl
             timer.Interval = 5000;  //5秒钟打印log一次
             timer.Elapsed += delegate(object sender, ElapsedEventArgs e)
                     {
+                        //视频已停止(通道已释放或更换)时不再获取, 并释放定时器
+                        if (UniCurrentChannelCodeBytesForLive != channel) { timer.Dispose(); return; }
                         //将SDK中的数据回调转到主线程中
                         this.Invoke(new Action(() =>
                         {

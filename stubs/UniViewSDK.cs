@@ -1,0 +1,723 @@
+// Stand-in for Uniview's IMOS SDK (the native DLL) and the IMOS platform server behind it; not the vendor's code.
+// One platform in memory, its accounts, cameras and recordings read from StandInPlatform.txt: it logs in,
+// hands out play windows (channels), "plays" live video and recordings on them by keeping their state and
+// clocks, pages recordings, writes downloads as placeholder media and snapshots as blank pictures.
+// Only the members that the library calls, in the form its callers use.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace LanraBex.GG.PlayerControl
+{
+    public class UniViewSDK
+    {
+        /// <summary>解码后视频数据的回调</summary>
+        public delegate void StreamCallbackPf(ref USER_LOGIN_ID_INFO_S stUserLoginInfo, byte[] pcChannelCode, XP_PICTURE_DATA_S pstParseVideoData, int lUserParam, int lReserved);
+
+        // The stand-in's error codes (any nonzero value is an error for the callers).
+        public const uint ERR_NOT_INITIATED = 0x1001;
+        public const uint ERR_SERVER_ADDRESS = 0x1002;
+        public const uint ERR_ACCOUNT = 0x1003;
+        public const uint ERR_SESSION = 0x1004;
+        public const uint ERR_CHANNEL = 0x1005;
+        public const uint ERR_NO_FREE_CHANNEL = 0x1006;
+        public const uint ERR_CAMERA = 0x1007;
+        public const uint ERR_CAMERA_OFFLINE = 0x1008;
+        public const uint ERR_STATE = 0x1009;
+        public const uint ERR_RECORD = 0x100A;
+        public const uint ERR_DOWNLOAD = 0x100B;
+        public const uint ERR_FILE = 0x100C;
+        public const uint ERR_PARAM = 0x100D;
+        /// <summary>The download has ended and its last time has been reported.</summary>
+        public const uint ERR_DOWNLOAD_FINISHED = 1883;
+
+        private static readonly double[] Speeds = { -16, -8, -4, -2, -1, -0.5, -0.25, 0.25, 0.5, 1, 2, 4, 8, 16 };
+
+        private class Session
+        {
+            public string Org;
+            public List<Channel> Channels;
+        }
+
+        private class Channel
+        {
+            public string Code;
+            public bool Held;
+            public IntPtr Wnd, DecodeCallback;
+            public StandInPlatform.Camera Live;
+            public DateTime LiveSince;
+            public Vod Vod;
+        }
+
+        private class Vod
+        {
+            public DateTime Begin, End, Anchor, AnchorPlayed;
+            public bool Started, Paused;
+            public double Speed = 1;
+
+            public DateTime Played()
+            {
+                if (!Started || Paused) return Started ? AnchorPlayed : Begin;
+                var played = AnchorPlayed.AddSeconds((DateTime.Now - Anchor).TotalSeconds * Speed);
+                return played < Begin ? Begin : played > End ? End : played;
+            }
+
+            public void Rebase()
+            {
+                AnchorPlayed = Played();
+                Anchor = DateTime.Now;
+            }
+        }
+
+        private class Url
+        {
+            public StandInPlatform.Record Record;
+            public DateTime Begin, End;
+        }
+
+        private class Download
+        {
+            public Session Owner;
+            public Url Url;
+            public string File, DecoderTag;
+            public DateTime Reached;
+            public bool Started, Done, Reported;
+        }
+
+        private static bool initiated;
+        private static int counter;
+        private static readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
+        private static readonly Dictionary<string, Url> urls = new Dictionary<string, Url>();
+        private static readonly Dictionary<string, Download> downloads = new Dictionary<string, Download>();
+
+        #region helpers
+        private static string Text(byte[] bytes)
+        {
+            if (bytes == null) return string.Empty;
+            var text = Encoding.Default.GetString(bytes);
+            int end = text.IndexOf('\0');
+            return end < 0 ? text : text.Substring(0, end);
+        }
+
+        private static byte[] Bytes(string text, int size)
+        {
+            var bytes = new byte[size];
+            var encoded = Encoding.Default.GetBytes(text);
+            Array.Copy(encoded, bytes, Math.Min(encoded.Length, size - 1));
+            return bytes;
+        }
+
+        private static void WriteAnsi(IntPtr buffer, string text)
+        {
+            var bytes = Bytes(text, Encoding.Default.GetByteCount(text) + 1);
+            Marshal.Copy(bytes, 0, buffer, bytes.Length);
+        }
+
+        private static string Md5(string text)
+        {
+            using (var md5 = MD5.Create())
+            {
+                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
+            }
+        }
+
+        private static Session FindSession(ref USER_LOGIN_ID_INFO_S id)
+        {
+            Session session;
+            return initiated && sessions.TryGetValue(Text(id.szUserLoginCode), out session) ? session : null;
+        }
+
+        /// <summary>Finds the session's channel; 0 when found, else the error code.</summary>
+        private static uint FindChannel(ref USER_LOGIN_ID_INFO_S id, byte[] code, out Channel channel)
+        {
+            channel = null;
+            var session = FindSession(ref id);
+            if (session == null) return initiated ? ERR_SESSION : ERR_NOT_INITIATED;
+            var text = Text(code);
+            channel = session.Channels == null ? null : session.Channels.FirstOrDefault(c => c.Code == text);
+            return channel == null ? ERR_CHANNEL : 0;
+        }
+
+        private static uint CheckServer(byte[] serverIp, ushort port)
+        {
+            return Text(serverIp) == StandInPlatform.Address("uni") && port == StandInPlatform.Port("uni") ? 0 : ERR_SERVER_ADDRESS;
+        }
+        #endregion
+
+        #region SDK, login and players
+        public static uint IMOS_Initiate(string szServerAdd, uint ulServerPort, uint bUIFlag, uint bXPFlag)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                initiated = true;
+                return 0;
+            }
+        }
+
+        public static uint IMOS_CleanUp(IntPtr pstUserLoginIDInfo)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                if (!initiated) return ERR_NOT_INITIATED;
+                sessions.Clear();
+                downloads.Clear();
+                urls.Clear();
+                initiated = false;
+                return 0;
+            }
+        }
+
+        /// <summary>Writes the password's MD5 digest (hex, NUL-terminated) into <paramref name="pcOutput"/>.</summary>
+        public static uint IMOS_Encrypt(string pcInput, uint ulInLen, IntPtr pcOutput)
+        {
+            if (pcInput == null || ulInLen > pcInput.Length) return ERR_PARAM;
+            WriteAnsi(pcOutput, Md5(pcInput.Substring(0, (int)ulInLen)));
+            return 0;
+        }
+
+        public static uint IMOS_LoginEx(string szUserLoginName, string szPassword, string szIpAddress, string szClientIpAddress, IntPtr pstSDKLoginInfo)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                if (!initiated) return ERR_NOT_INITIATED;
+                if (szIpAddress != StandInPlatform.Address("uni")) return ERR_SERVER_ADDRESS;
+                var account = StandInPlatform.Account("uni", szUserLoginName);
+                if (account == null || Md5(account[0]) != szPassword) return ERR_ACCOUNT;
+                var code = "S" + (++counter).ToString("D6");
+                sessions[code] = new Session { Org = account[1] };
+                var info = new LOGIN_INFO_S
+                {
+                    stUserLoginIDInfo = new USER_LOGIN_ID_INFO_S
+                    {
+                        szUserCode = Bytes(szUserLoginName, 48),
+                        szUserLoginCode = Bytes(code, 48),
+                        szUserIpAddress = Bytes(szClientIpAddress, 64)
+                    },
+                    szOrgCode = Bytes(account[1], 48),
+                    szDomainName = Bytes(string.Empty, 64)
+                };
+                Marshal.StructureToPtr(info, pstSDKLoginInfo, false);
+                return 0;
+            }
+        }
+
+        public static uint IMOS_Logout(ref USER_LOGIN_ID_INFO_S pstUserLogIDInfo)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                if (FindSession(ref pstUserLogIDInfo) == null) return ERR_SESSION;
+                sessions.Remove(Text(pstUserLogIDInfo.szUserLoginCode));
+                return 0;
+            }
+        }
+
+        /// <summary>Gives the session <paramref name="ulPlayWndNum"/> play windows, their codes written to <paramref name="pstPlayWndInfo"/>.</summary>
+        public static uint IMOS_StartPlayer(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, uint ulPlayWndNum, IntPtr pstPlayWndInfo)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                var session = FindSession(ref pstUserLoginIDInfo);
+                if (session == null) return ERR_SESSION;
+                if (session.Channels != null) return ERR_STATE;
+                session.Channels = new List<Channel>();
+                var prefix = Text(pstUserLoginIDInfo.szUserLoginCode);
+                for (int i = 0; i < ulPlayWndNum; i++)
+                {
+                    var channel = new Channel { Code = prefix + "-W" + (i + 1).ToString("D2") };
+                    session.Channels.Add(channel);
+                    var info = new PLAY_WND_INFO_S { szPlayWndCode = Bytes(channel.Code, 48) };
+                    Marshal.StructureToPtr(info, pstPlayWndInfo + i * Marshal.SizeOf(typeof(PLAY_WND_INFO_S)), false);
+                }
+                return 0;
+            }
+        }
+
+        public static uint IMOS_StopPlayer(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                var session = FindSession(ref pstUserLoginIDInfo);
+                if (session == null) return ERR_SESSION;
+                if (session.Channels == null) return ERR_STATE;
+                session.Channels = null;
+                return 0;
+            }
+        }
+
+        /// <summary>Holds a free play window and writes its code (NUL-terminated) to <paramref name="pcChannelCode"/>.</summary>
+        public static uint IMOS_GetChannelCode(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, IntPtr pcChannelCode)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                var session = FindSession(ref pstUserLoginIDInfo);
+                if (session == null) return ERR_SESSION;
+                if (session.Channels == null) return ERR_STATE;
+                var channel = session.Channels.FirstOrDefault(c => !c.Held);
+                if (channel == null) return ERR_NO_FREE_CHANNEL;
+                channel.Held = true;
+                WriteAnsi(pcChannelCode, channel.Code);
+                return 0;
+            }
+        }
+
+        /// <summary>Stops what the window plays, unbinds it and gives it back.</summary>
+        public static uint IMOS_FreeChannelCode(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Channel channel;
+                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
+                if (ret != 0) return ret;
+                channel.Held = false;
+                channel.Live = null;
+                channel.Vod = null;
+                channel.Wnd = IntPtr.Zero;
+                channel.DecodeCallback = IntPtr.Zero;
+                return 0;
+            }
+        }
+
+        public static uint IMOS_SetPlayWnd(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, IntPtr hWnd)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Channel channel;
+                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
+                if (ret != 0) return ret;
+                channel.Wnd = hWnd;
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// Pages the organisation's resources of type <paramref name="ulResType"/> (the platform holds cameras only)
+        /// into the caller's buffers; status 1 is online, 0 offline. No query condition is applied.
+        /// </summary>
+        public static uint IMOS_QueryResourceList(ref USER_LOGIN_ID_INFO_S pstUserLogIDInfo, byte[] szOrgCode, uint ulResType, ref COMMON_QUERY_CONDITION_S pstQueryCondition, ref QUERY_PAGE_INFO_S pstQueryPageInfo, IntPtr pstRspPageInfo, IntPtr pstResList)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                if (FindSession(ref pstUserLogIDInfo) == null) return initiated ? ERR_SESSION : ERR_NOT_INITIATED;
+                var org = Text(szOrgCode);
+                var cameras = StandInPlatform.Cameras.Where(c => c.IsUniview && c.Org == org && ulResType == (uint)IMOS_TYPE_E.IMOS_TYPE_CAMERA).ToList();
+                var page = cameras.Skip((int)pstQueryPageInfo.ulPageFirstRowNumber).Take((int)pstQueryPageInfo.ulPageRowNum).ToList();
+                Marshal.StructureToPtr(new RSP_PAGE_INFO_S { ulRowNum = (uint)page.Count, ulTotalRowNum = (uint)cameras.Count }, pstRspPageInfo, false);
+                for (int i = 0; i < page.Count; i++)
+                {
+                    var item = new ORG_RES_QUERY_ITEM_S
+                    {
+                        szResCode = Bytes(page[i].Code, 48),
+                        szResName = Bytes(page[i].Name, 64),
+                        ulResType = ulResType,
+                        ulResSubType = page[i].Type,
+                        ulResStatus = page[i].Online ? 1u : 0u,
+                        szOrgCode = Bytes(org, 48),
+                        ulStreamNum = 2
+                    };
+                    Marshal.StructureToPtr(item, pstResList + i * Marshal.SizeOf(typeof(ORG_RES_QUERY_ITEM_S)), false);
+                }
+                return 0;
+            }
+        }
+        #endregion
+
+        #region live video
+        public static uint IMOS_StartMonitor(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcCameraCode, byte[] pcChannelCode, uint ulStreamType, uint ulOperateCode)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Channel channel;
+                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
+                if (ret != 0) return ret;
+                if (!channel.Held || channel.Wnd == IntPtr.Zero) return ERR_STATE;
+                var camera = StandInPlatform.FindCamera(Text(pcCameraCode));
+                if (camera == null || !camera.IsUniview) return ERR_CAMERA;
+                if (!camera.Online) return ERR_CAMERA_OFFLINE;
+                channel.Vod = null;
+                channel.Live = camera;
+                channel.LiveSince = DateTime.Now;
+                return 0;
+            }
+        }
+
+        /// <summary>Stops the media (live or playback) shown on the window.</summary>
+        public static uint IMOS_StopPlay(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Channel channel;
+                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
+                if (ret != 0) return ret;
+                channel.Vod = null;
+                return 0;
+            }
+        }
+
+        public static uint IMOS_StopMonitor(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, uint ulOperateCode)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Channel channel;
+                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
+                if (ret != 0) return ret;
+                if (channel.Live == null) return ERR_STATE;
+                channel.Live = null;
+                return 0;
+            }
+        }
+
+        /// <summary>The live channel's camera, or the error code.</summary>
+        private static uint LiveCamera(ref USER_LOGIN_ID_INFO_S id, byte[] code, out StandInPlatform.Camera camera, out double seconds)
+        {
+            Channel channel;
+            camera = null;
+            seconds = 0;
+            var ret = FindChannel(ref id, code, out channel);
+            if (ret != 0) return ret;
+            if (channel.Live == null) return ERR_STATE;
+            camera = channel.Live;
+            seconds = (DateTime.Now - channel.LiveSince).TotalSeconds;
+            return 0;
+        }
+
+        public static uint IMOS_GetBitRate(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, ref uint pulBitRate)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                StandInPlatform.Camera camera;
+                double seconds;
+                var ret = LiveCamera(ref pstUserLoginIDInfo, pcChannelCode, out camera, out seconds);
+                if (ret == 0) pulBitRate = camera.BitRate;
+                return ret;
+            }
+        }
+
+        public static uint IMOS_GetFrameRate(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, ref uint pulFrameRate)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                StandInPlatform.Camera camera;
+                double seconds;
+                var ret = LiveCamera(ref pstUserLoginIDInfo, pcChannelCode, out camera, out seconds);
+                if (ret == 0) pulFrameRate = camera.FrameRate;
+                return ret;
+            }
+        }
+
+        /// <summary>Packets received since the live video started (1400 bytes each) and those lost of them.</summary>
+        public static uint IMOS_GetLostPacketRate(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, ref uint pulRecvPktNum, ref uint pulLostPktNum)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                StandInPlatform.Camera camera;
+                double seconds;
+                var ret = LiveCamera(ref pstUserLoginIDInfo, pcChannelCode, out camera, out seconds);
+                if (ret != 0) return ret;
+                pulRecvPktNum = (uint)(seconds * camera.BitRate / 8 / 1400);
+                pulLostPktNum = pulRecvPktNum * camera.LostPerMille / 1000;
+                return 0;
+            }
+        }
+
+        /// <summary>Frames received and lost per second.</summary>
+        public static uint IMOS_GetLostFrameRate(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, ref uint pulRecvFrameNum, ref uint pulLostFrameNum)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                StandInPlatform.Camera camera;
+                double seconds;
+                var ret = LiveCamera(ref pstUserLoginIDInfo, pcChannelCode, out camera, out seconds);
+                if (ret != 0) return ret;
+                pulRecvFrameNum = camera.FrameRate;
+                pulLostFrameNum = camera.FrameRate * camera.LostPerMille / 1000;
+                return 0;
+            }
+        }
+
+        /// <summary>Writes a blank placeholder picture of the live window to <c>&lt;pcFileName&gt;.jpg</c>.</summary>
+        public static uint IMOS_SnatchOnceEx(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, byte[] pcFileName, uint ulPicFormat)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                StandInPlatform.Camera camera;
+                double seconds;
+                var ret = LiveCamera(ref pstUserLoginIDInfo, pcChannelCode, out camera, out seconds);
+                if (ret != 0) return ret;
+                try
+                {
+                    StandInPlatform.WriteBlankPicture(Text(pcFileName) + ".jpg");
+                }
+                catch (Exception)
+                {
+                    return ERR_FILE;
+                }
+                return 0;
+            }
+        }
+        #endregion
+
+        #region recordings and playback
+        /// <summary>Pages the camera's recordings that overlap the asked time slice into the caller's buffers.</summary>
+        public static uint IMOS_RecordRetrieval(ref USER_LOGIN_ID_INFO_S pstUserLogIDInfo, ref REC_QUERY_INFO_S pstSDKRecQueryInfo, ref QUERY_PAGE_INFO_S pstQueryPageInfo, IntPtr pstRspPageInfo, IntPtr pstSDKRecordFileInfo)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                if (FindSession(ref pstUserLogIDInfo) == null) return ERR_SESSION;
+                var camera = StandInPlatform.FindCamera(Text(pstSDKRecQueryInfo.szCamCode));
+                if (camera == null || !camera.IsUniview) return ERR_CAMERA;
+                var records = StandInPlatform.RecordsOf(camera.Code,
+                    StandInPlatform.ParseTime(Text(pstSDKRecQueryInfo.stQueryTimeSlice.szBeginTime)),
+                    StandInPlatform.ParseTime(Text(pstSDKRecQueryInfo.stQueryTimeSlice.szEndTime)));
+                var page = records.Skip((int)pstQueryPageInfo.ulPageFirstRowNumber).Take((int)pstQueryPageInfo.ulPageRowNum).ToList();
+                Marshal.StructureToPtr(new RSP_PAGE_INFO_S { ulRowNum = (uint)page.Count, ulTotalRowNum = (uint)records.Count }, pstRspPageInfo, false);
+                for (int i = 0; i < page.Count; i++)
+                {
+                    var info = new RECORD_FILE_INFO_S
+                    {
+                        szFileName = Bytes(page[i].FileName, 64),
+                        szStartTime = Bytes(page[i].Begin.ToString("yyyy-MM-dd HH:mm:ss"), 32),
+                        szEndTime = Bytes(page[i].End.ToString("yyyy-MM-dd HH:mm:ss"), 32),
+                        ulSize = (uint)page[i].Size,
+                        szSpec = Bytes(string.Empty, 384)
+                    };
+                    Marshal.StructureToPtr(info, pstSDKRecordFileInfo + i * Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)), false);
+                }
+                return 0;
+            }
+        }
+
+        /// <summary>Gives the URL of a recording's part: the asked time slice within the recording.</summary>
+        public static uint IMOS_GetRecordFileURL(ref USER_LOGIN_ID_INFO_S pstUserLogIDInfo, ref GET_URL_INFO_S pstSDKGetUrlInfo, ref URL_INFO_S pstUrlInfo)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                if (FindSession(ref pstUserLogIDInfo) == null) return ERR_SESSION;
+                var camera = Text(pstSDKGetUrlInfo.szCamCode);
+                var fileName = Text(pstSDKGetUrlInfo.szFileName);
+                var record = StandInPlatform.Records.FirstOrDefault(r => r.Camera == camera && r.FileName == fileName);
+                if (record == null) return ERR_RECORD;
+                var begin = StandInPlatform.ParseTime(Text(pstSDKGetUrlInfo.stRecTimeSlice.szBeginTime));
+                var end = StandInPlatform.ParseTime(Text(pstSDKGetUrlInfo.stRecTimeSlice.szEndTime));
+                if (begin < record.Begin) begin = record.Begin;
+                if (end > record.End) end = record.End;
+                if (begin >= end) return ERR_RECORD;
+                var address = StandInPlatform.Address("uni");
+                var url = string.Format("vod://{0}/{1}/{2:yyyyMMddHHmmss}-{3:yyyyMMddHHmmss}", address, fileName, begin, end);
+                urls[url] = new Url { Record = record, Begin = begin, End = end };
+                pstUrlInfo.szURL = Bytes(url, 512);
+                pstUrlInfo.stVodSeverIP = new VOD_SEVER_IPADDR_S
+                {
+                    szServerIp = Bytes(address, 64),
+                    usServerPort = (ushort)StandInPlatform.Port("uni"),
+                    acReserved = new byte[2]
+                };
+                pstUrlInfo.szDecoderTag = Bytes("standin-ts", 64);
+                return 0;
+            }
+        }
+
+        public static uint IMOS_OpenVodStream(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, byte[] szURL, byte[] szServerIp, ushort usServerPort, uint ulProtl)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Channel channel;
+                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
+                if (ret != 0) return ret;
+                if (!channel.Held) return ERR_STATE;
+                if (CheckServer(szServerIp, usServerPort) != 0) return ERR_SERVER_ADDRESS;
+                Url url;
+                if (!urls.TryGetValue(Text(szURL), out url)) return ERR_RECORD;
+                channel.Live = null;
+                channel.Vod = new Vod { Begin = url.Begin, End = url.End };
+                return 0;
+            }
+        }
+
+        /// <summary>Keeps the decode callback of the window; the stand-in decodes no pictures to hand it.</summary>
+        public static uint IMOS_SetDecodeVideoDataCB(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, IntPtr pfnDecodeVideoDataCBFun, bool bContinue, uint lUserParam)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Channel channel;
+                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
+                if (ret != 0) return ret;
+                channel.DecodeCallback = pfnDecodeVideoDataCBFun;
+                return 0;
+            }
+        }
+
+        /// <summary>The opened recording on the window, or the error code.</summary>
+        private static uint FindVod(ref USER_LOGIN_ID_INFO_S id, byte[] code, out Vod vod)
+        {
+            Channel channel;
+            vod = null;
+            var ret = FindChannel(ref id, code, out channel);
+            if (ret != 0) return ret;
+            vod = channel.Vod;
+            return vod == null || channel.Wnd == IntPtr.Zero ? ERR_STATE : 0;
+        }
+
+        public static uint IMOS_StartPlay(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Vod vod;
+                var ret = FindVod(ref pstUserLoginIDInfo, pcChannelCode, out vod);
+                if (ret != 0) return ret;
+                vod.Started = true;
+                vod.Paused = false;
+                vod.AnchorPlayed = vod.Begin;
+                vod.Anchor = DateTime.Now;
+                return 0;
+            }
+        }
+
+        /// <summary>Pauses (<paramref name="pause"/>) or resumes the playback's clock.</summary>
+        private static uint SetPaused(ref USER_LOGIN_ID_INFO_S id, byte[] code, bool pause)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Vod vod;
+                var ret = FindVod(ref id, code, out vod);
+                if (ret != 0) return ret;
+                if (!vod.Started) return ERR_STATE;
+                vod.Rebase();
+                vod.Paused = pause;
+                return 0;
+            }
+        }
+
+        public static uint IMOS_PausePlay(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode)
+        {
+            return SetPaused(ref pstUserLoginIDInfo, pcChannelCode, true);
+        }
+
+        public static uint IMOS_ResumePlay(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode)
+        {
+            return SetPaused(ref pstUserLoginIDInfo, pcChannelCode, false);
+        }
+
+        /// <summary>Sets the speed, <paramref name="ulPlaySpeed"/> being an XP_PLAY_STATUS_E.</summary>
+        public static uint IMOS_SetPlaySpeed(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, uint ulPlaySpeed)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Vod vod;
+                var ret = FindVod(ref pstUserLoginIDInfo, pcChannelCode, out vod);
+                if (ret != 0) return ret;
+                if (!vod.Started) return ERR_STATE;
+                if (ulPlaySpeed >= Speeds.Length) return ERR_PARAM;
+                vod.Rebase();
+                vod.Speed = Speeds[ulPlaySpeed];
+                return 0;
+            }
+        }
+
+        /// <summary>Writes the played time ("yyyy-MM-dd HH:mm:ss", NUL-terminated) to <paramref name="pcPlayTime"/>.</summary>
+        public static uint IMOS_GetPlayedTime(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, IntPtr pcPlayTime)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Vod vod;
+                var ret = FindVod(ref pstUserLoginIDInfo, pcChannelCode, out vod);
+                if (ret != 0) return ret;
+                WriteAnsi(pcPlayTime, vod.Played().ToString("yyyy-MM-dd HH:mm:ss"));
+                return 0;
+            }
+        }
+        #endregion
+
+        #region download
+        /// <summary>Opens a download of the URL's part to <c>&lt;szFileName&gt;.ts</c>; its code is written to <paramref name="pcDownID"/>.</summary>
+        public static uint IMOS_OpenDownload(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] szURL, byte[] szServerIp, ushort usServerPort, XP_PROTOCOL_E ulProtl, XP_DOWN_MEDIA_SPEED_E ulDownMediaSpeed, byte[] szFileName, XP_MEDIA_FILE_FORMAT_E ulFileFormat, byte[] pcDownID)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                var session = FindSession(ref pstUserLoginIDInfo);
+                if (session == null) return ERR_SESSION;
+                if (CheckServer(szServerIp, usServerPort) != 0) return ERR_SERVER_ADDRESS;
+                Url url;
+                if (!urls.TryGetValue(Text(szURL), out url)) return ERR_RECORD;
+                var id = "D" + (++counter).ToString("D6");
+                downloads[id] = new Download
+                {
+                    Owner = session,
+                    Url = url,
+                    File = Text(szFileName) + (ulFileFormat == XP_MEDIA_FILE_FORMAT_E.XP_MEDIA_FILE_TS ? ".ts" : ".flv"),
+                    Reached = url.Begin
+                };
+                Array.Copy(Bytes(id, 48), pcDownID, Math.Min(48, pcDownID.Length));
+                return 0;
+            }
+        }
+
+        private static Download FindDownload(ref USER_LOGIN_ID_INFO_S id, string code)
+        {
+            Download download;
+            var session = FindSession(ref id);
+            return session != null && downloads.TryGetValue(code.Split('\0')[0], out download) && download.Owner == session ? download : null;
+        }
+
+        public static uint IMOS_SetDecoderTag(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcDownID, byte[] szDecoderTag)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                var download = FindDownload(ref pstUserLoginIDInfo, Text(pcDownID));
+                if (download == null) return ERR_DOWNLOAD;
+                download.DecoderTag = Text(szDecoderTag);
+                return 0;
+            }
+        }
+
+        /// <summary>Writes the part in ten steps in the background; IMOS_GetDownloadTime tells how far it has got.</summary>
+        public static uint IMOS_StartDownload(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcDownID)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                var download = FindDownload(ref pstUserLoginIDInfo, Text(pcDownID));
+                if (download == null) return ERR_DOWNLOAD;
+                if (download.Started) return ERR_STATE;
+                var url = download.Url;
+                try
+                {
+                    StandInPlatform.WriteMedia(download.File, StandInPlatform.PartSize(url.Record, url.Begin, url.End), 150, step =>
+                    {
+                        lock (StandInPlatform.Sync)
+                        {
+                            download.Reached = url.Begin.AddSeconds((url.End - url.Begin).TotalSeconds * step / 10);
+                            download.Done = step == 10;
+                        }
+                    });
+                }
+                catch (Exception)
+                {
+                    return ERR_FILE;
+                }
+                download.Started = true;
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// Writes the media time the download has reached ("yyyy-MM-dd HH:mm:ss") into <paramref name="pcTime"/>;
+        /// once the end has been reported, answers ERR_DOWNLOAD_FINISHED.
+        /// </summary>
+        public static uint IMOS_GetDownloadTime(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, string pcDownID, byte[] pcTime)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                var download = FindDownload(ref pstUserLoginIDInfo, pcDownID);
+                if (download == null || !download.Started) return ERR_DOWNLOAD;
+                if (download.Reported) return ERR_DOWNLOAD_FINISHED;
+                download.Reported = download.Done;
+                var time = Bytes(download.Reached.ToString("yyyy-MM-dd HH:mm:ss"), pcTime.Length);
+                Array.Copy(time, pcTime, time.Length);
+                return 0;
+            }
+        }
+        #endregion
+    }
+}
