@@ -141,6 +141,29 @@ namespace LanraBex.GG.PlayerControl
             return channel == null ? ERR_CHANNEL : 0;
         }
 
+        /// <summary>Runs <paramref name="action"/> on the session's channel under the platform lock: its code, or the lookup's error.</summary>
+        private static uint WithChannel(ref USER_LOGIN_ID_INFO_S id, byte[] code, Func<Channel, uint> action)
+        {
+            lock (StandInPlatform.Sync)
+            {
+                Channel channel;
+                var ret = FindChannel(ref id, code, out channel);
+                return ret != 0 ? ret : action(channel);
+            }
+        }
+
+        /// <summary>Runs <paramref name="action"/> on the live channel's camera and the seconds it has played.</summary>
+        private static uint WithLive(ref USER_LOGIN_ID_INFO_S id, byte[] code, Func<StandInPlatform.Camera, double, uint> action)
+        {
+            return WithChannel(ref id, code, channel => channel.Live == null ? ERR_STATE : action(channel.Live, (DateTime.Now - channel.LiveSince).TotalSeconds));
+        }
+
+        /// <summary>Runs <paramref name="action"/> on the recording opened on a bound window.</summary>
+        private static uint WithVod(ref USER_LOGIN_ID_INFO_S id, byte[] code, Func<Vod, uint> action)
+        {
+            return WithChannel(ref id, code, channel => channel.Vod == null || channel.Wnd == IntPtr.Zero ? ERR_STATE : action(channel.Vod));
+        }
+
         private static uint CheckServer(byte[] serverIp, ushort port)
         {
             return Text(serverIp) == StandInPlatform.Address("uni") && port == StandInPlatform.Port("uni") ? 0 : ERR_SERVER_ADDRESS;
@@ -266,30 +289,23 @@ namespace LanraBex.GG.PlayerControl
         /// <summary>Stops what the window plays, unbinds it and gives it back.</summary>
         public static uint IMOS_FreeChannelCode(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode)
         {
-            lock (StandInPlatform.Sync)
+            return WithChannel(ref pstUserLoginIDInfo, pcChannelCode, channel =>
             {
-                Channel channel;
-                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
-                if (ret != 0) return ret;
                 channel.Held = false;
                 channel.Live = null;
                 channel.Vod = null;
-                channel.Wnd = IntPtr.Zero;
-                channel.DecodeCallback = IntPtr.Zero;
+                channel.Wnd = channel.DecodeCallback = IntPtr.Zero;
                 return 0;
-            }
+            });
         }
 
         public static uint IMOS_SetPlayWnd(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, IntPtr hWnd)
         {
-            lock (StandInPlatform.Sync)
+            return WithChannel(ref pstUserLoginIDInfo, pcChannelCode, channel =>
             {
-                Channel channel;
-                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
-                if (ret != 0) return ret;
                 channel.Wnd = hWnd;
                 return 0;
-            }
+            });
         }
 
         /// <summary>
@@ -327,135 +343,106 @@ namespace LanraBex.GG.PlayerControl
         #region live video
         public static uint IMOS_StartMonitor(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcCameraCode, byte[] pcChannelCode, uint ulStreamType, uint ulOperateCode)
         {
-            lock (StandInPlatform.Sync)
+            var camera = StandInPlatform.FindCamera(Text(pcCameraCode));
+            return WithChannel(ref pstUserLoginIDInfo, pcChannelCode, channel =>
             {
-                Channel channel;
-                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
-                if (ret != 0) return ret;
                 if (!channel.Held || channel.Wnd == IntPtr.Zero) return ERR_STATE;
-                var camera = StandInPlatform.FindCamera(Text(pcCameraCode));
                 if (camera == null || !camera.IsUniview) return ERR_CAMERA;
                 if (!camera.Online) return ERR_CAMERA_OFFLINE;
                 channel.Vod = null;
                 channel.Live = camera;
                 channel.LiveSince = DateTime.Now;
                 return 0;
-            }
+            });
         }
 
         /// <summary>Stops the media (live or playback) shown on the window.</summary>
         public static uint IMOS_StopPlay(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode)
         {
-            lock (StandInPlatform.Sync)
+            return WithChannel(ref pstUserLoginIDInfo, pcChannelCode, channel =>
             {
-                Channel channel;
-                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
-                if (ret != 0) return ret;
                 channel.Vod = null;
                 return 0;
-            }
+            });
         }
 
         public static uint IMOS_StopMonitor(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, uint ulOperateCode)
         {
-            lock (StandInPlatform.Sync)
+            return WithChannel(ref pstUserLoginIDInfo, pcChannelCode, channel =>
             {
-                Channel channel;
-                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
-                if (ret != 0) return ret;
                 if (channel.Live == null) return ERR_STATE;
                 channel.Live = null;
                 return 0;
-            }
-        }
-
-        /// <summary>The live channel's camera, or the error code.</summary>
-        private static uint LiveCamera(ref USER_LOGIN_ID_INFO_S id, byte[] code, out StandInPlatform.Camera camera, out double seconds)
-        {
-            Channel channel;
-            camera = null;
-            seconds = 0;
-            var ret = FindChannel(ref id, code, out channel);
-            if (ret != 0) return ret;
-            if (channel.Live == null) return ERR_STATE;
-            camera = channel.Live;
-            seconds = (DateTime.Now - channel.LiveSince).TotalSeconds;
-            return 0;
+            });
         }
 
         public static uint IMOS_GetBitRate(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, ref uint pulBitRate)
         {
-            lock (StandInPlatform.Sync)
-            {
-                StandInPlatform.Camera camera;
-                double seconds;
-                var ret = LiveCamera(ref pstUserLoginIDInfo, pcChannelCode, out camera, out seconds);
-                if (ret == 0) pulBitRate = camera.BitRate;
-                return ret;
-            }
+            uint bitRate = 0;
+            var ret = WithLive(ref pstUserLoginIDInfo, pcChannelCode, (camera, seconds) => { bitRate = camera.BitRate; return 0; });
+            if (ret == 0) pulBitRate = bitRate;
+            return ret;
         }
 
         public static uint IMOS_GetFrameRate(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, ref uint pulFrameRate)
         {
-            lock (StandInPlatform.Sync)
-            {
-                StandInPlatform.Camera camera;
-                double seconds;
-                var ret = LiveCamera(ref pstUserLoginIDInfo, pcChannelCode, out camera, out seconds);
-                if (ret == 0) pulFrameRate = camera.FrameRate;
-                return ret;
-            }
+            uint frameRate = 0;
+            var ret = WithLive(ref pstUserLoginIDInfo, pcChannelCode, (camera, seconds) => { frameRate = camera.FrameRate; return 0; });
+            if (ret == 0) pulFrameRate = frameRate;
+            return ret;
         }
 
         /// <summary>Packets received since the live video started (1400 bytes each) and those lost of them.</summary>
         public static uint IMOS_GetLostPacketRate(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, ref uint pulRecvPktNum, ref uint pulLostPktNum)
         {
-            lock (StandInPlatform.Sync)
+            uint received = 0, lost = 0;
+            var ret = WithLive(ref pstUserLoginIDInfo, pcChannelCode, (camera, seconds) =>
             {
-                StandInPlatform.Camera camera;
-                double seconds;
-                var ret = LiveCamera(ref pstUserLoginIDInfo, pcChannelCode, out camera, out seconds);
-                if (ret != 0) return ret;
-                pulRecvPktNum = (uint)(seconds * camera.BitRate / 8 / 1400);
-                pulLostPktNum = pulRecvPktNum * camera.LostPerMille / 1000;
+                received = (uint)(seconds * camera.BitRate / 8 / 1400);
+                lost = received * camera.LostPerMille / 1000;
                 return 0;
+            });
+            if (ret == 0)
+            {
+                pulRecvPktNum = received;
+                pulLostPktNum = lost;
             }
+            return ret;
         }
 
         /// <summary>Frames received and lost per second.</summary>
         public static uint IMOS_GetLostFrameRate(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, ref uint pulRecvFrameNum, ref uint pulLostFrameNum)
         {
-            lock (StandInPlatform.Sync)
+            uint received = 0, lost = 0;
+            var ret = WithLive(ref pstUserLoginIDInfo, pcChannelCode, (camera, seconds) =>
             {
-                StandInPlatform.Camera camera;
-                double seconds;
-                var ret = LiveCamera(ref pstUserLoginIDInfo, pcChannelCode, out camera, out seconds);
-                if (ret != 0) return ret;
-                pulRecvFrameNum = camera.FrameRate;
-                pulLostFrameNum = camera.FrameRate * camera.LostPerMille / 1000;
+                received = camera.FrameRate;
+                lost = camera.FrameRate * camera.LostPerMille / 1000;
                 return 0;
+            });
+            if (ret == 0)
+            {
+                pulRecvFrameNum = received;
+                pulLostFrameNum = lost;
             }
+            return ret;
         }
 
         /// <summary>Writes a blank placeholder picture of the live window to <c>&lt;pcFileName&gt;.jpg</c>.</summary>
         public static uint IMOS_SnatchOnceEx(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, byte[] pcFileName, uint ulPicFormat)
         {
-            lock (StandInPlatform.Sync)
+            return WithLive(ref pstUserLoginIDInfo, pcChannelCode, (camera, seconds) =>
             {
-                StandInPlatform.Camera camera;
-                double seconds;
-                var ret = LiveCamera(ref pstUserLoginIDInfo, pcChannelCode, out camera, out seconds);
-                if (ret != 0) return ret;
                 try
                 {
                     StandInPlatform.WriteBlankPicture(Text(pcFileName) + ".jpg");
+                    return 0;
                 }
                 catch (Exception)
                 {
                     return ERR_FILE;
                 }
-                return 0;
-            }
+            });
         }
         #endregion
 
@@ -521,73 +508,50 @@ namespace LanraBex.GG.PlayerControl
 
         public static uint IMOS_OpenVodStream(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, byte[] szURL, byte[] szServerIp, ushort usServerPort, uint ulProtl)
         {
-            lock (StandInPlatform.Sync)
+            return WithChannel(ref pstUserLoginIDInfo, pcChannelCode, channel =>
             {
-                Channel channel;
-                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
-                if (ret != 0) return ret;
+                Url url;
                 if (!channel.Held) return ERR_STATE;
                 if (CheckServer(szServerIp, usServerPort) != 0) return ERR_SERVER_ADDRESS;
-                Url url;
                 if (!urls.TryGetValue(Text(szURL), out url)) return ERR_RECORD;
                 channel.Live = null;
                 channel.Vod = new Vod { Begin = url.Begin, End = url.End };
                 return 0;
-            }
+            });
         }
 
         /// <summary>Keeps the decode callback of the window; the stand-in decodes no pictures to hand it.</summary>
         public static uint IMOS_SetDecodeVideoDataCB(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, IntPtr pfnDecodeVideoDataCBFun, bool bContinue, uint lUserParam)
         {
-            lock (StandInPlatform.Sync)
+            return WithChannel(ref pstUserLoginIDInfo, pcChannelCode, channel =>
             {
-                Channel channel;
-                var ret = FindChannel(ref pstUserLoginIDInfo, pcChannelCode, out channel);
-                if (ret != 0) return ret;
                 channel.DecodeCallback = pfnDecodeVideoDataCBFun;
                 return 0;
-            }
-        }
-
-        /// <summary>The opened recording on the window, or the error code.</summary>
-        private static uint FindVod(ref USER_LOGIN_ID_INFO_S id, byte[] code, out Vod vod)
-        {
-            Channel channel;
-            vod = null;
-            var ret = FindChannel(ref id, code, out channel);
-            if (ret != 0) return ret;
-            vod = channel.Vod;
-            return vod == null || channel.Wnd == IntPtr.Zero ? ERR_STATE : 0;
+            });
         }
 
         public static uint IMOS_StartPlay(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode)
         {
-            lock (StandInPlatform.Sync)
+            return WithVod(ref pstUserLoginIDInfo, pcChannelCode, vod =>
             {
-                Vod vod;
-                var ret = FindVod(ref pstUserLoginIDInfo, pcChannelCode, out vod);
-                if (ret != 0) return ret;
                 vod.Started = true;
                 vod.Paused = false;
                 vod.AnchorPlayed = vod.Begin;
                 vod.Anchor = DateTime.Now;
                 return 0;
-            }
+            });
         }
 
-        /// <summary>Pauses (<paramref name="pause"/>) or resumes the playback's clock.</summary>
+        /// <summary>Pauses or resumes the playback's clock.</summary>
         private static uint SetPaused(ref USER_LOGIN_ID_INFO_S id, byte[] code, bool pause)
         {
-            lock (StandInPlatform.Sync)
+            return WithVod(ref id, code, vod =>
             {
-                Vod vod;
-                var ret = FindVod(ref id, code, out vod);
-                if (ret != 0) return ret;
                 if (!vod.Started) return ERR_STATE;
                 vod.Rebase();
                 vod.Paused = pause;
                 return 0;
-            }
+            });
         }
 
         public static uint IMOS_PausePlay(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode)
@@ -603,30 +567,24 @@ namespace LanraBex.GG.PlayerControl
         /// <summary>Sets the speed, <paramref name="ulPlaySpeed"/> being an XP_PLAY_STATUS_E.</summary>
         public static uint IMOS_SetPlaySpeed(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, uint ulPlaySpeed)
         {
-            lock (StandInPlatform.Sync)
+            return WithVod(ref pstUserLoginIDInfo, pcChannelCode, vod =>
             {
-                Vod vod;
-                var ret = FindVod(ref pstUserLoginIDInfo, pcChannelCode, out vod);
-                if (ret != 0) return ret;
                 if (!vod.Started) return ERR_STATE;
                 if (ulPlaySpeed >= Speeds.Length) return ERR_PARAM;
                 vod.Rebase();
                 vod.Speed = Speeds[ulPlaySpeed];
                 return 0;
-            }
+            });
         }
 
         /// <summary>Writes the played time ("yyyy-MM-dd HH:mm:ss", NUL-terminated) to <paramref name="pcPlayTime"/>.</summary>
         public static uint IMOS_GetPlayedTime(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, IntPtr pcPlayTime)
         {
-            lock (StandInPlatform.Sync)
+            return WithVod(ref pstUserLoginIDInfo, pcChannelCode, vod =>
             {
-                Vod vod;
-                var ret = FindVod(ref pstUserLoginIDInfo, pcChannelCode, out vod);
-                if (ret != 0) return ret;
                 WriteAnsi(pcPlayTime, vod.Played().ToString("yyyy-MM-dd HH:mm:ss"));
                 return 0;
-            }
+            });
         }
         #endregion
 

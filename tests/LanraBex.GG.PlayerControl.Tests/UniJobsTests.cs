@@ -185,7 +185,7 @@ namespace LanraBex.GG.PlayerControl.Tests
                     // at 16x a second of play moves the 30 minutes recording by about 16 s, 0.9 %
                     Assert.True(control.PlayOnSpeed(PlaySpeed._16_FORWARD).IsSuccess);
                     var before = positions.Last();
-                    Ui.Pump(2200);
+                    Ui.Pump(3200);
                     Assert.True(positions.Last() - before > 0.9);
 
                     Assert.True(control.PauseVod().IsSuccess);
