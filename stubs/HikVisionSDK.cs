@@ -17,15 +17,15 @@ namespace LanraBex.GG.PlayerControl.HikVision
     public class HikVisionSDK
     {
         // The stand-in's error codes and their texts.
-        public const int HIK_ERR_NOT_INIT = 1;
-        public const int HIK_ERR_SERVER = 2;
-        public const int HIK_ERR_ACCOUNT = 3;
-        public const int HIK_ERR_NOT_LOGIN = 4;
-        public const int HIK_ERR_CAMERA = 5;
-        public const int HIK_ERR_NO_RECORD = 6;
-        public const int HIK_ERR_HANDLE = 7;
-        public const int HIK_ERR_PARAM = 8;
-        public const int HIK_ERR_FILE = 9;
+        private const int HIK_ERR_NOT_INIT = 1;
+        private const int HIK_ERR_SERVER = 2;
+        private const int HIK_ERR_ACCOUNT = 3;
+        private const int HIK_ERR_NOT_LOGIN = 4;
+        private const int HIK_ERR_CAMERA = 5;
+        private const int HIK_ERR_NO_RECORD = 6;
+        private const int HIK_ERR_HANDLE = 7;
+        private const int HIK_ERR_PARAM = 8;
+        private const int HIK_ERR_FILE = 9;
 
         private static readonly Dictionary<int, string> Messages = new Dictionary<int, string>
         {

@@ -18,21 +18,21 @@ namespace LanraBex.GG.PlayerControl
         public delegate void StreamCallbackPf(ref USER_LOGIN_ID_INFO_S stUserLoginInfo, byte[] pcChannelCode, XP_PICTURE_DATA_S pstParseVideoData, int lUserParam, int lReserved);
 
         // The stand-in's error codes (any nonzero value is an error for the callers).
-        public const uint ERR_NOT_INITIATED = 0x1001;
-        public const uint ERR_SERVER_ADDRESS = 0x1002;
-        public const uint ERR_ACCOUNT = 0x1003;
-        public const uint ERR_SESSION = 0x1004;
-        public const uint ERR_CHANNEL = 0x1005;
-        public const uint ERR_NO_FREE_CHANNEL = 0x1006;
-        public const uint ERR_CAMERA = 0x1007;
-        public const uint ERR_CAMERA_OFFLINE = 0x1008;
-        public const uint ERR_STATE = 0x1009;
-        public const uint ERR_RECORD = 0x100A;
-        public const uint ERR_DOWNLOAD = 0x100B;
-        public const uint ERR_FILE = 0x100C;
-        public const uint ERR_PARAM = 0x100D;
+        private const uint ERR_NOT_INITIATED = 0x1001;
+        private const uint ERR_SERVER_ADDRESS = 0x1002;
+        private const uint ERR_ACCOUNT = 0x1003;
+        private const uint ERR_SESSION = 0x1004;
+        private const uint ERR_CHANNEL = 0x1005;
+        private const uint ERR_NO_FREE_CHANNEL = 0x1006;
+        private const uint ERR_CAMERA = 0x1007;
+        private const uint ERR_CAMERA_OFFLINE = 0x1008;
+        private const uint ERR_STATE = 0x1009;
+        private const uint ERR_RECORD = 0x100A;
+        private const uint ERR_DOWNLOAD = 0x100B;
+        private const uint ERR_FILE = 0x100C;
+        private const uint ERR_PARAM = 0x100D;
         /// <summary>The download has ended and its last time has been reported.</summary>
-        public const uint ERR_DOWNLOAD_FINISHED = 1883;
+        private const uint ERR_DOWNLOAD_FINISHED = 1883;
 
         private static readonly double[] Speeds = { -16, -8, -4, -2, -1, -0.5, -0.25, 0.25, 0.5, 1, 2, 4, 8, 16 };
 

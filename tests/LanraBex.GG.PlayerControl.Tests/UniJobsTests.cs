@@ -53,8 +53,9 @@ namespace LanraBex.GG.PlayerControl.Tests
                     player.Login("uni");
                     Assert.False((bool)player.Static("get_UniLoginFlag"));
                     Assert.Equal("尚未成功登录到宇视平台", player.Control.StartLive("C0001", CameraCatetory.GG_UNI_VIEW, "1").ErrorMessage);
-                    Assert.Contains("登录到宇视平台...失败! 错误编码:" + UniViewSDK.ERR_ACCOUNT, log());
-                    Assert.Contains("登录到宇视平台...失败! 错误编码:" + UniViewSDK.ERR_SERVER_ADDRESS, log());
+                    // the Uniview stand-in's codes: 4099 a wrong account or password, 4098 a wrong server address
+                    Assert.Contains("登录到宇视平台...失败! 错误编码:4099", log());
+                    Assert.Contains("登录到宇视平台...失败! 错误编码:4098", log());
                     Assert.Equal(2, errors.Count(e => e.Contains("登录宇视平台")));
                 }
                 finally
@@ -120,9 +121,10 @@ namespace LanraBex.GG.PlayerControl.Tests
 
                     var unknown = control.StartLive("C9999", CameraCatetory.GG_UNI_VIEW, "1");
                     Assert.False(unknown.IsSuccess);
-                    Assert.Contains("错误代码:" + UniViewSDK.ERR_CAMERA, (string)unknown.ErrorMessage);
+                    // the Uniview stand-in's codes: 4103 an unknown camera, 4104 an offline one
+                    Assert.Contains("错误代码:4103", (string)unknown.ErrorMessage);
                     Assert.Null(control.GetChannel());
-                    Assert.Contains("错误代码:" + UniViewSDK.ERR_CAMERA_OFFLINE, (string)control.StartLive("C0003", CameraCatetory.GG_UNI_VIEW, "1").ErrorMessage);
+                    Assert.Contains("错误代码:4104", (string)control.StartLive("C0003", CameraCatetory.GG_UNI_VIEW, "1").ErrorMessage);
                     Assert.False(control.IsLiveVedioPlaying);
 
                     // the failed starts gave the channel back: the next start gets it again
