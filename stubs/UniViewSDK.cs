@@ -164,9 +164,20 @@ namespace LanraBex.GG.PlayerControl
             return WithChannel(ref id, code, channel => channel.Vod == null || channel.Wnd == IntPtr.Zero ? ERR_STATE : action(channel.Vod));
         }
 
-        private static uint CheckServer(byte[] serverIp, ushort port)
+        private static bool IsPlatformServer(byte[] serverIp, ushort port)
         {
-            return Text(serverIp) == StandInPlatform.Address("uni") && port == StandInPlatform.Port("uni") ? 0 : ERR_SERVER_ADDRESS;
+            return Text(serverIp) == StandInPlatform.Address("uni") && port == StandInPlatform.Port("uni");
+        }
+
+        /// <summary>Writes the asked page of <paramref name="rows"/> (as structures of type <typeparamref name="TRow"/>) and the page info.</summary>
+        private static void WritePage<T, TRow>(List<T> rows, QUERY_PAGE_INFO_S pageInfo, IntPtr rspPageInfo, IntPtr rowBuffer, Func<T, TRow> toRow)
+        {
+            var page = rows.Skip((int)pageInfo.ulPageFirstRowNumber).Take((int)pageInfo.ulPageRowNum).ToList();
+            Marshal.StructureToPtr(new RSP_PAGE_INFO_S { ulRowNum = (uint)page.Count, ulTotalRowNum = (uint)rows.Count }, rspPageInfo, false);
+            for (int i = 0; i < page.Count; i++)
+            {
+                Marshal.StructureToPtr(toRow(page[i]), rowBuffer + i * Marshal.SizeOf(typeof(TRow)), false);
+            }
         }
         #endregion
 
@@ -319,22 +330,16 @@ namespace LanraBex.GG.PlayerControl
                 if (FindSession(ref pstUserLogIDInfo) == null) return initiated ? ERR_SESSION : ERR_NOT_INITIATED;
                 var org = Text(szOrgCode);
                 var cameras = StandInPlatform.Cameras.Where(c => c.IsUniview && c.Org == org && ulResType == (uint)IMOS_TYPE_E.IMOS_TYPE_CAMERA).ToList();
-                var page = cameras.Skip((int)pstQueryPageInfo.ulPageFirstRowNumber).Take((int)pstQueryPageInfo.ulPageRowNum).ToList();
-                Marshal.StructureToPtr(new RSP_PAGE_INFO_S { ulRowNum = (uint)page.Count, ulTotalRowNum = (uint)cameras.Count }, pstRspPageInfo, false);
-                for (int i = 0; i < page.Count; i++)
+                WritePage(cameras, pstQueryPageInfo, pstRspPageInfo, pstResList, camera => new ORG_RES_QUERY_ITEM_S
                 {
-                    var item = new ORG_RES_QUERY_ITEM_S
-                    {
-                        szResCode = Bytes(page[i].Code, 48),
-                        szResName = Bytes(page[i].Name, 64),
-                        ulResType = ulResType,
-                        ulResSubType = page[i].Type,
-                        ulResStatus = page[i].Online ? 1u : 0u,
-                        szOrgCode = Bytes(org, 48),
-                        ulStreamNum = 2
-                    };
-                    Marshal.StructureToPtr(item, pstResList + i * Marshal.SizeOf(typeof(ORG_RES_QUERY_ITEM_S)), false);
-                }
+                    szResCode = Bytes(camera.Code, 48),
+                    szResName = Bytes(camera.Name, 64),
+                    ulResType = ulResType,
+                    ulResSubType = camera.Type,
+                    ulResStatus = camera.Online ? 1u : 0u,
+                    szOrgCode = Bytes(org, 48),
+                    ulStreamNum = 2
+                });
                 return 0;
             }
         }
@@ -458,20 +463,14 @@ namespace LanraBex.GG.PlayerControl
                 var records = StandInPlatform.RecordsOf(camera.Code,
                     StandInPlatform.ParseTime(Text(pstSDKRecQueryInfo.stQueryTimeSlice.szBeginTime)),
                     StandInPlatform.ParseTime(Text(pstSDKRecQueryInfo.stQueryTimeSlice.szEndTime)));
-                var page = records.Skip((int)pstQueryPageInfo.ulPageFirstRowNumber).Take((int)pstQueryPageInfo.ulPageRowNum).ToList();
-                Marshal.StructureToPtr(new RSP_PAGE_INFO_S { ulRowNum = (uint)page.Count, ulTotalRowNum = (uint)records.Count }, pstRspPageInfo, false);
-                for (int i = 0; i < page.Count; i++)
+                WritePage(records, pstQueryPageInfo, pstRspPageInfo, pstSDKRecordFileInfo, record => new RECORD_FILE_INFO_S
                 {
-                    var info = new RECORD_FILE_INFO_S
-                    {
-                        szFileName = Bytes(page[i].FileName, 64),
-                        szStartTime = Bytes(page[i].Begin.ToString("yyyy-MM-dd HH:mm:ss"), 32),
-                        szEndTime = Bytes(page[i].End.ToString("yyyy-MM-dd HH:mm:ss"), 32),
-                        ulSize = (uint)page[i].Size,
-                        szSpec = Bytes(string.Empty, 384)
-                    };
-                    Marshal.StructureToPtr(info, pstSDKRecordFileInfo + i * Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)), false);
-                }
+                    szFileName = Bytes(record.FileName, 64),
+                    szStartTime = Bytes(record.Begin.ToString("yyyy-MM-dd HH:mm:ss"), 32),
+                    szEndTime = Bytes(record.End.ToString("yyyy-MM-dd HH:mm:ss"), 32),
+                    ulSize = (uint)record.Size,
+                    szSpec = Bytes(string.Empty, 384)
+                });
                 return 0;
             }
         }
@@ -512,7 +511,7 @@ namespace LanraBex.GG.PlayerControl
             {
                 Url url;
                 if (!channel.Held) return ERR_STATE;
-                if (CheckServer(szServerIp, usServerPort) != 0) return ERR_SERVER_ADDRESS;
+                if (!IsPlatformServer(szServerIp, usServerPort)) return ERR_SERVER_ADDRESS;
                 if (!urls.TryGetValue(Text(szURL), out url)) return ERR_RECORD;
                 channel.Live = null;
                 channel.Vod = new Vod { Begin = url.Begin, End = url.End };
@@ -596,7 +595,7 @@ namespace LanraBex.GG.PlayerControl
             {
                 var session = FindSession(ref pstUserLoginIDInfo);
                 if (session == null) return ERR_SESSION;
-                if (CheckServer(szServerIp, usServerPort) != 0) return ERR_SERVER_ADDRESS;
+                if (!IsPlatformServer(szServerIp, usServerPort)) return ERR_SERVER_ADDRESS;
                 Url url;
                 if (!urls.TryGetValue(Text(szURL), out url)) return ERR_RECORD;
                 var id = "D" + (++counter).ToString("D6");
