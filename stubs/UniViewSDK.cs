@@ -1,7 +1,8 @@
 // Stand-in for Uniview's IMOS SDK (the native DLL) and the IMOS platform server behind it; not the vendor's code.
 // One platform in memory, its accounts, cameras and recordings read from StandInPlatform.txt: it logs in,
 // hands out play windows (channels), "plays" live video and recordings on them by keeping their state and
-// clocks, pages recordings, writes downloads as placeholder media and snapshots as blank pictures.
+// clocks, hands playbacks' decode callbacks blank pictures, pages recordings, writes downloads as placeholder
+// media and snapshots as blank pictures.
 // Only the members that the library calls, in the form its callers use.
 using System;
 using System.Collections.Generic;
@@ -47,6 +48,8 @@ namespace LanraBex.GG.PlayerControl
             public string Code;
             public bool Held;
             public IntPtr Wnd, DecodeCallback;
+            public USER_LOGIN_ID_INFO_S DecodeUser;
+            public uint DecodeParam;
             public StandInPlatform.Camera Live;
             public DateTime LiveSince;
             public Vod Vod;
@@ -92,6 +95,8 @@ namespace LanraBex.GG.PlayerControl
         private static readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
         private static readonly Dictionary<string, Url> urls = new Dictionary<string, Url>();
         private static readonly Dictionary<string, Download> downloads = new Dictionary<string, Download>();
+        /// <summary>The decoder thread: four times a second, each playing playback's decode callback gets a picture.</summary>
+        private static readonly System.Threading.Timer decoder = new System.Threading.Timer(state => Decode(), null, 250, 250);
 
         #region helpers
         private static string Text(byte[] bytes)
@@ -519,14 +524,33 @@ namespace LanraBex.GG.PlayerControl
             });
         }
 
-        /// <summary>Keeps the decode callback of the window; the stand-in decodes no pictures to hand it.</summary>
+        /// <summary>Keeps the decode callback of the window, which the decoder calls while the playback plays.</summary>
         public static uint IMOS_SetDecodeVideoDataCB(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode, IntPtr pfnDecodeVideoDataCBFun, bool bContinue, uint lUserParam)
         {
+            var user = pstUserLoginIDInfo;
             return WithChannel(ref pstUserLoginIDInfo, pcChannelCode, channel =>
             {
                 channel.DecodeCallback = pfnDecodeVideoDataCBFun;
+                channel.DecodeUser = user;
+                channel.DecodeParam = lUserParam;
                 return 0;
             });
+        }
+
+        /// <summary>Calls each playing playback's decode callback, through its function pointer, with a blank CIF picture (no data).</summary>
+        private static void Decode()
+        {
+            lock (StandInPlatform.Sync)
+            {
+                foreach (var channel in sessions.Values.Where(s => s.Channels != null).SelectMany(s => s.Channels))
+                {
+                    if (channel.DecodeCallback == IntPtr.Zero || channel.Vod == null || !channel.Vod.Started || channel.Vod.Paused) continue;
+                    var user = channel.DecodeUser;
+                    var callback = (StreamCallbackPf)Marshal.GetDelegateForFunctionPointer(channel.DecodeCallback, typeof(StreamCallbackPf));
+                    var picture = new XP_PICTURE_DATA_S { ulWidth = 352, ulHeight = 288, dlRenderTime = (channel.Vod.Played() - channel.Vod.Begin).Ticks / 10000 };
+                    callback(ref user, Bytes(channel.Code, 48), picture, (int)channel.DecodeParam, 0);
+                }
+            }
         }
 
         public static uint IMOS_StartPlay(ref USER_LOGIN_ID_INFO_S pstUserLoginIDInfo, byte[] pcChannelCode)

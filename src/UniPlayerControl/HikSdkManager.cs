@@ -169,7 +169,7 @@ namespace LanraBex.GG.PlayerControl
         {
             get
             {
-                return (HikCellInfo) _next;
+                return _next == null ? new HikCellInfo() : (HikCellInfo) _next;
             }
             set
             {

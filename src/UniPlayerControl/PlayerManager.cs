@@ -42,6 +42,8 @@ namespace LanraBex.GG.PlayerControl
             uniViewPort = 8800;
             hikVisionPort = 80;
 
+            if (!File.Exists("PlayerLoginSetting.xml"))
+                return new PlayerHandleResult(){IsSuccess = false, ResultMessage = "视频登录配置文件PlayerLoginSetting.xml不存在！"};
             XmlDocument document = new XmlDocument();
             document.XmlResolver = null;
             document.Load("PlayerLoginSetting.xml");

@@ -139,7 +139,9 @@ namespace LanraBex.GG.PlayerControl.Tests
                 {
                     var progress = new List<KeyValuePair<string, double>>();
                     player.Control.OnDownloadPos += new Action<string, double>((file, pos) => { lock (progress) progress.Add(new KeyValuePair<string, double>(file, pos)); });
-                    var folder = Ui.NewFolder();
+                    // a folder name with a markup character, kept as text in the segment list
+                    var folder = Path.Combine(Ui.NewFolder(), "R&D <1>");
+                    Directory.CreateDirectory(folder);
 
                     var result = player.Control.DownloadMedia(CameraCatetory.GG_HIK_VISION, "10001", Ui.At(8, 20), Ui.At(8, 40), folder);
                     Assert.True(result.IsSuccess, (string)result.ErrorMessage);

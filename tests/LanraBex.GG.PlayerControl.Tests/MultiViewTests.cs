@@ -107,6 +107,8 @@ namespace LanraBex.GG.PlayerControl.Tests
                 {
                     Assert.True(player.StartLive("C0001", CameraCatetory.GG_UNI_VIEW, "1").IsSuccess);
                     var channel = player.GetChannel();
+                    Assert.Equal("需要先停止视频播放", player.StartLive("H0002", CameraCatetory.GG_UNI_VIEW, "1").ErrorMessage);
+                    Assert.Equal(channel, player.GetChannel());
                     Assert.True(player.StopLive().IsSuccess);
 
                     Assert.Equal("设置摄像头[C9999]启动实况失败!", player.StartLive("C9999", CameraCatetory.GG_UNI_VIEW, "1").ErrorMessage);

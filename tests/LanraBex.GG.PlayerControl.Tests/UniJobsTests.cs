@@ -79,6 +79,9 @@ namespace LanraBex.GG.PlayerControl.Tests
                     Assert.True(control.IsLiveVedioPlaying);
                     byte[] channel = control.GetChannel();
                     Assert.NotNull(channel);
+                    // a second start without a stop is refused and keeps the playing channel
+                    Assert.Equal("需要先停止视频播放", control.StartLive("H0002", CameraCatetory.GG_UNI_VIEW, "2").ErrorMessage);
+                    Assert.Equal(channel, (byte[])control.GetChannel());
 
                     Assert.True(control.StopLive(false).IsSuccess);
                     Assert.False(control.IsLiveVedioPlaying);
@@ -183,6 +186,9 @@ namespace LanraBex.GG.PlayerControl.Tests
                     Assert.True(started.IsSuccess, (string)started.ErrorMessage);
                     Assert.Equal("[2026-12-01 08:00:00] -- [2026-12-01 08:30:00]", started.ErrorMessage);
                     Assert.True(Ui.Until(() => positions.Any(p => p > 0)));
+                    // the SDK's decoder calls back into the control while it plays, also after a collection
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
 
                     // at 16x a second of play moves the 30 minutes recording by about 16 s, 0.9 %
                     Assert.True(control.PlayOnSpeed(PlaySpeed._16_FORWARD).IsSuccess);
@@ -235,8 +241,9 @@ namespace LanraBex.GG.PlayerControl.Tests
                 {
                     var control = player.Control;
                     var progress = new List<double>();
-                    control.OnDownloadPos += new Action<string, double>((file, pos) => { lock (progress) progress.Add(pos); });
-                    Assert.True(control.StartLive("C0001", CameraCatetory.GG_UNI_VIEW, "1").IsSuccess);
+                    var failed = new List<double>();
+                    control.OnDownloadPos += new Action<string, double>((file, pos) => { lock (progress) (file.Contains("failed") ? failed : progress).Add(pos); });
+                    // a fresh control's category is Hikvision: the category asked for picks the platform
                     var file = Path.Combine(Ui.NewFolder(), "clip");
 
                     var result = control.DownloadMedia(CameraCatetory.GG_UNI_VIEW, "C0001", Ui.At(8, 10), Ui.At(8, 20), file);
@@ -245,6 +252,14 @@ namespace LanraBex.GG.PlayerControl.Tests
                     Assert.True(Ui.Until(() => { lock (progress) return progress.Contains(1.0); }));
                     Assert.True(progress.Count > 2 && progress[0] < 1.0);
                     Assert.Equal(1800000L / 3, new FileInfo(file + ".ts").Length);
+
+                    // the download's progress fails at once (the login is gone): not reported as finished
+                    var log = Ui.LogFromNow();
+                    Assert.True(control.DownloadMedia(CameraCatetory.GG_UNI_VIEW, "C0001", Ui.At(8, 10), Ui.At(8, 20), file + "failed").IsSuccess);
+                    player.LoginOut("uni");
+                    Assert.True(Ui.Until(() => log().Contains("下载宇视摄像机的视频失败")));
+                    Ui.Pump(200);
+                    lock (progress) Assert.DoesNotContain(1.0, failed);
                     return 0;
                 });
             }

@@ -389,6 +389,7 @@ namespace LanraBex.GG.PlayerControl
                 if (ret != 0)
                 {
                     LogProvider.LogDebug($"正在加密宇视平台SDK的登录密码...失败! 错误编码:{ret}");
+                    Marshal.FreeHGlobal(pwdEncrypted);
                     OnErrorMessage?.Invoke($"正在初始化宇视SDK...失败!");
 
                     return result;
@@ -407,6 +408,7 @@ namespace LanraBex.GG.PlayerControl
                 if (loginErrorCode != 0)
                 {
                     LogProvider.LogDebug($"正在登录到宇视平台...失败! 错误编码:{loginErrorCode}");
+                    Marshal.FreeHGlobal(loginInfoPtr);
                     OnErrorMessage?.Invoke($"用户:[{loginName}]登录宇视平台[{remoteIP}:{remotePort}]失败！错误码为：[{loginErrorCode}]");
 
                     return result;
@@ -421,9 +423,11 @@ namespace LanraBex.GG.PlayerControl
                 LogProvider.LogDebug("正在向宇视平台申请通道数...");
                 IntPtr cameraHandlePtr = Marshal.AllocHGlobal(64 * Marshal.SizeOf(typeof(PLAY_WND_INFO_S)));
                 startPlayerResult = UniViewSDK.IMOS_StartPlayer(ref loginInfo.stUserLoginIDInfo, (uint)64, cameraHandlePtr);
+                Marshal.FreeHGlobal(cameraHandlePtr);
                 if (startPlayerResult != 0)
                 {
                     LogProvider.LogDebug("正在向宇视平台申请通道数...失败! 错误编码:" + startPlayerResult);
+                    UniViewSDK.IMOS_Logout(ref loginInfo.stUserLoginIDInfo);
 
                     return result;
                 }
@@ -507,6 +511,8 @@ namespace LanraBex.GG.PlayerControl
 
                         LogProvider.LogDebug($"向宇视平台查询摄像机:{cameraCode}从{startTime:yyyy-MM-dd HH:mm:ss}至{endTime:yyyy-MM-dd HH:mm:ss}的远程回远视频失败! 失败原因是:系统未登录到宇视视频平台! 错误代码为:{ret}");
 
+                        Marshal.FreeHGlobal(recordFileInfos);
+                        Marshal.FreeHGlobal(resultPageInfo);
                         return result;
                     }
 
@@ -527,6 +533,8 @@ namespace LanraBex.GG.PlayerControl
                     }
                     startRow += rspPageInfo.ulRowNum;
                 } while (totalRow > startRow);
+                Marshal.FreeHGlobal(recordFileInfos);
+                Marshal.FreeHGlobal(resultPageInfo);
             }
             catch (Exception ex)
             {
@@ -627,7 +635,7 @@ namespace LanraBex.GG.PlayerControl
         private static USER_LOGIN_ID_INFO_S GetCurrentUserLoginIDWithUni(CameraCatetory category)
         {
             var result = new USER_LOGIN_ID_INFO_S();
-            if (UniLoginInfo.ContainsKey(category))
+            if (UniLoginInfo.ContainsKey(category) && UniLoginInfo[category] != null)
             {
                 result = UniLoginInfo[category].UniCurrentLoginInfo.stUserLoginIDInfo;
             }
@@ -639,7 +647,7 @@ namespace LanraBex.GG.PlayerControl
         /// <returns></returns>
         private static void SetCurrentUserLoginIDWithUni(CameraCatetory category, USER_LOGIN_ID_INFO_S usrLoginID)
         {
-            if (UniLoginInfo.ContainsKey(category))
+            if (UniLoginInfo.ContainsKey(category) && UniLoginInfo[category] != null)
             {
                 var userInfo = UniLoginInfo[category].UniCurrentLoginInfo;
                 userInfo.stUserLoginIDInfo = usrLoginID;
@@ -815,7 +823,6 @@ namespace LanraBex.GG.PlayerControl
                 this.CameraCode = cameraCode;
                 this.currentCameraCatetory = category;
 
-                IsLiveVedioPlaying = false;
                 this.StreamType = streamType;
                 if (string.IsNullOrEmpty(streamType))
                     this.StreamType = "2";
@@ -920,7 +927,7 @@ namespace LanraBex.GG.PlayerControl
             };
             try
             {
-                if (CheckIsHikCamera(currentCameraCatetory))
+                if (CheckIsHikCamera(category))
                 {
                     this.fileNameForDownLoadWithHik = filePath;
 
@@ -975,7 +982,7 @@ namespace LanraBex.GG.PlayerControl
                 else
                 {
                     LogProvider.LogDebug($"正在查询宇视频视频: {cameraCode}; 开始时间：{startTime}-->{endTime}");
-                    var recordInfos = OnQueryRecordWithStructListForUni(cameraCode, startTime, endTime);
+                    var recordInfos = OnQueryRecordWithStructListForUni(category, cameraCode, startTime, endTime);
                     LogProvider.LogDebug($"正在查询宇视频视频: {cameraCode}; 开始时间：{startTime}-->{endTime}.. 查询到视频数量:{recordInfos.Count}");
                     if (recordInfos.Count > 0)
                     {
@@ -1147,7 +1154,7 @@ namespace LanraBex.GG.PlayerControl
         private XmlNode CreateXmlNode(XmlDocument xmlDoc, string elementName, string innerXml)
         {
             XmlElement element = xmlDoc.CreateElement(elementName);
-            element.InnerXml = innerXml;
+            element.InnerText = innerXml;
             return element;
         }
 
@@ -1262,7 +1269,7 @@ namespace LanraBex.GG.PlayerControl
                          }
                          else
                          {
-                             if (ulRet != 1883 && lastPercent > 0.9)//表示下载已经完成，跳出循环即可
+                             if (ulRet != 1883)//表示下载已经完成，跳出循环即可
                              {
                                  hasError = true;
                                  LogProvider.LogError("下载宇视摄像机的视频失败. 错误编码: " + ulRet);
@@ -1412,13 +1419,13 @@ namespace LanraBex.GG.PlayerControl
                 {
                     string channelCode = Marshal.PtrToStringAnsi(channelCodePtr);
                     result = Encoding.UTF8.GetBytes(channelCode);
-                    Marshal.FreeHGlobal(channelCodePtr);
                     LogProvider.LogDebug("系统正在获取视频通道信息...成功!");
                 }
                 else
                 {
                     LogProvider.LogError($"系统正在获取视频通道信息...失败! 错误编码:{ret}");
                 }
+                Marshal.FreeHGlobal(channelCodePtr);
             }
             catch (Exception ex)
             {
@@ -1459,6 +1466,7 @@ namespace LanraBex.GG.PlayerControl
                 {
                     IsSuccess = false, ErrorMessage = "关闭视频流通道失败"
                 };
+                OnFreeChannelCodeForUni();
                 return result;
             }
 
@@ -1472,6 +1480,7 @@ namespace LanraBex.GG.PlayerControl
                 {
                     IsSuccess = false, ErrorMessage = "关闭视频流通道失败"
                 };
+                OnFreeChannelCodeForUni();
                 return result;
             }
 
@@ -1570,7 +1579,7 @@ namespace LanraBex.GG.PlayerControl
                     this.UniCurrentChannelCodeBytesForVod = null;
                 }
 
-                this.recordInfosForUni = OnQueryRecordWithStructListForUni(cameraCode, startTime, endTime);
+                this.recordInfosForUni = OnQueryRecordWithStructListForUni(currentCameraCatetory, cameraCode, startTime, endTime);
                 if (this.recordInfosForUni == null || this.recordInfosForUni.Count < 1)
                 {
                     result.ErrorMessage = "未查询到摄像机在选中时间段内的任务录像";
@@ -1945,7 +1954,7 @@ namespace LanraBex.GG.PlayerControl
             }
         }
 
-        private List<RECORD_FILE_INFO_S> OnQueryRecordWithStructListForUni(string cameraCode, DateTime startTime, DateTime endTime)
+        private List<RECORD_FILE_INFO_S> OnQueryRecordWithStructListForUni(CameraCatetory category, string cameraCode, DateTime startTime, DateTime endTime)
         {
             var result = new List<RECORD_FILE_INFO_S>();
             try
@@ -1978,12 +1987,14 @@ namespace LanraBex.GG.PlayerControl
                     queryPageInfo.ulPageFirstRowNumber = startRow;
                     queryPageInfo.ulPageRowNum = 30;
 
-                    var tmpLoginID = GetCurrentUserLoginIDWithUni(currentCameraCatetory);
+                    var tmpLoginID = GetCurrentUserLoginIDWithUni(category);
                     var ret = UniViewSDK.IMOS_RecordRetrieval(ref tmpLoginID, ref queryInfo, ref queryPageInfo, resultPageInfo, recordFileInfos);
-                    SetCurrentUserLoginIDWithUni(currentCameraCatetory, tmpLoginID);
+                    SetCurrentUserLoginIDWithUni(category, tmpLoginID);
 
                     if (ret != 0)
                     {
+                        Marshal.FreeHGlobal(recordFileInfos);
+                        Marshal.FreeHGlobal(resultPageInfo);
                         return result;
                     }
 
@@ -1998,6 +2009,8 @@ namespace LanraBex.GG.PlayerControl
                     }
                     startRow += rspPageInfo.ulRowNum;
                 } while (totalRow > startRow);
+                Marshal.FreeHGlobal(recordFileInfos);
+                Marshal.FreeHGlobal(resultPageInfo);
             }
             catch (Exception ex)
             {
@@ -2293,6 +2306,7 @@ namespace LanraBex.GG.PlayerControl
                         this.CallOnVodPlayPos(currentPercent);
                     }
                 }
+                Marshal.FreeHGlobal(ptr);
             }
         }
 

@@ -34,7 +34,7 @@ namespace LanraBex.GG.PlayerControl
         internal static USER_LOGIN_ID_INFO_S GetCurrentUserLoginIDWithUni(CameraCatetory category)
         {
             var result = new USER_LOGIN_ID_INFO_S();
-            if (UniLoginInfo.ContainsKey(category))
+            if (UniLoginInfo.ContainsKey(category) && UniLoginInfo[category] != null)
             {
                 result = UniLoginInfo[category].UniCurrentLoginInfo.stUserLoginIDInfo;
             }
@@ -43,7 +43,7 @@ namespace LanraBex.GG.PlayerControl
 
         internal static void SetCurrentUserLoginIDWithUni(CameraCatetory category, USER_LOGIN_ID_INFO_S usrLoginID)
         {
-            if (UniLoginInfo.ContainsKey(category))
+            if (UniLoginInfo.ContainsKey(category) && UniLoginInfo[category] != null)
             {
                 var tempLoginInfo = UniLoginInfo[category].UniCurrentLoginInfo;
                 tempLoginInfo.stUserLoginIDInfo = usrLoginID;
@@ -218,6 +218,7 @@ namespace LanraBex.GG.PlayerControl
             ulRet = UniViewSDK.IMOS_Encrypt(password, (uint)password.Length, ptrShortPSW);
             if (ulRet != 0)
             {
+                Marshal.FreeHGlobal(ptrShortPSW);
                 return false;
             }
             string szShortPswd = Marshal.PtrToStringAnsi(ptrShortPSW);
@@ -227,6 +228,7 @@ namespace LanraBex.GG.PlayerControl
             ulRet = UniViewSDK.IMOS_LoginEx(loginName, szShortPswd, remoteIP, "N/A", ptrLoginInfo);
             if (ulRet != 0)
             {
+                Marshal.FreeHGlobal(ptrLoginInfo);
                 return false;
             }
             else
@@ -247,6 +249,7 @@ namespace LanraBex.GG.PlayerControl
             const uint ulAlarmPlayBackWndNum = 64;
             IntPtr ptrPlayWndInfo = Marshal.AllocHGlobal((int)ulAlarmPlayBackWndNum * Marshal.SizeOf(typeof(PLAY_WND_INFO_S)));
             uint ulRet = UniViewSDK.IMOS_StartPlayer(ref stUserLoginIDInfo, ulAlarmPlayBackWndNum, ptrPlayWndInfo);
+            Marshal.FreeHGlobal(ptrPlayWndInfo);
             return ulRet == 0;
         }
 
@@ -340,8 +343,8 @@ namespace LanraBex.GG.PlayerControl
             {
                 var channelCode = Marshal.PtrToStringAnsi(ptrChannelCode);
                 bytChannelCode = Encoding.UTF8.GetBytes(channelCode);
-                Marshal.FreeHGlobal(ptrChannelCode);
             }
+            Marshal.FreeHGlobal(ptrChannelCode);
             return bytChannelCode;
         }
 

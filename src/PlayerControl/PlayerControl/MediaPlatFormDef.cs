@@ -123,7 +123,7 @@ namespace LanraBex.GG.PlayerControl
         public uint ulIsAutofit;
         public uint ulUseMSNum;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 48)]
-        public byte[,] aszMSCode;
+        public byte[] aszMSCode;
         public uint ulEnableKeepout;
         public uint ulEnableMotionDetect;
         public uint ulEnableVideoLost;

@@ -38,6 +38,8 @@ namespace LanraBex.GG.PlayerControl
 		private int previewResponseForHik = -1;
 		//下载时海康视频文件的保存路径
 		private string fileNameForDownLoadWithHik = string.Empty;
+		//宇视回放视频的解码回调, 由本实例持有, 以免SDK回调时已被回收
+		private UniViewSDK.StreamCallbackPf uniDecodeVideoCallback;
 		//宇视视频厂商的登录信息(文件下载/正常的播放/幕图)
 		private static Dictionary<CameraCatetory, LoginResultWithUni> UniLoginInfo = new Dictionary<CameraCatetory, LoginResultWithUni>();
 		//执行程序的多应用平台登录
@@ -280,6 +282,7 @@ namespace LanraBex.GG.PlayerControl
 				if (encryptRet != 0)
 				{
 					LogProvider.LogDebug(string.Format("正在加密宇视平台SDK的登录密码...失败! 错误编码:{0}", encryptRet), null);
+					Marshal.FreeHGlobal(pEncryptedPassword);
 					FireEventForErrorMessage("正在初始化宇视SDK...失败!");
 					return loginResult;
 				}
@@ -294,6 +297,7 @@ namespace LanraBex.GG.PlayerControl
 				if (loginRet != 0)
 				{
 					LogProvider.LogDebug(string.Format("正在登录到宇视平台...失败! 错误编码:{0}", loginRet), null);
+					Marshal.FreeHGlobal(pLoginInfo);
 					FireEventForErrorMessage(string.Format("用户:[{0}]登录宇视平台[{1}:{2}]失败！错误码为：[{3}]", loginName, remoteIP, remotePort, loginRet));
 					return loginResult;
 				}
@@ -305,9 +309,11 @@ namespace LanraBex.GG.PlayerControl
 				LogProvider.LogDebug("正在向宇视平台申请通道数...", null);
 				IntPtr pWndInfo = Marshal.AllocHGlobal(64 * Marshal.SizeOf(typeof(PLAY_WND_INFO_S)));
 				startPlayerRet = UniViewSDK.IMOS_StartPlayer(ref loginInfo.stUserLoginIDInfo, 64, pWndInfo);
+				Marshal.FreeHGlobal(pWndInfo);
 				if (startPlayerRet != 0)
 				{
 					LogProvider.LogDebug("正在向宇视平台申请通道数...失败! 错误编码:" + startPlayerRet.ToString(), null);
+					UniViewSDK.IMOS_Logout(ref loginInfo.stUserLoginIDInfo);
 					return loginResult;
 				}
 				LogProvider.LogDebug("正在向宇视平台申请通道数...成功!", null);
@@ -355,7 +361,6 @@ namespace LanraBex.GG.PlayerControl
                 if (category == CameraCatetory.GG_HIK_VISION) category = CameraCatetory.GG_UNI_VIEW;
 				CameraCode = cameraCode;
 				this.currentCameraCatetory = category;
-				IsLiveVedioPlaying = false;
 				StreamType = streamType;
                 if (String.IsNullOrEmpty(streamType)) StreamType = "2";
 				LogProvider.LogDebug(String.Format("码流设置为：{0}",this.StreamType),null);
@@ -571,6 +576,7 @@ namespace LanraBex.GG.PlayerControl
 			if (closeStreamResult != 0)
 			{
 				LogProvider.LogDebug(String.Format("正在关闭视频{0}播放器...失败! 错误代码:{1}", this.CameraCode, closeStreamResult), null);
+				OnFreeChannelCodeForUni();
 				return new ResultMessage()
 				{
 					IsSuccess = false,
@@ -583,6 +589,7 @@ namespace LanraBex.GG.PlayerControl
 			if (stopMonitorResult != 0)
 			{
 				LogProvider.LogDebug(String.Format("正在停止视频{0}播放...失败! 错误代码:{1}", this.CameraCode, stopMonitorResult), null);
+				OnFreeChannelCodeForUni();
 				return new ResultMessage()
 				{
 					IsSuccess = false,
@@ -651,7 +658,7 @@ namespace LanraBex.GG.PlayerControl
 		private static USER_LOGIN_ID_INFO_S GetCurrentUserLoginIDWithUni(CameraCatetory category)
 		{
 			USER_LOGIN_ID_INFO_S retUserLoginIDInfo = new USER_LOGIN_ID_INFO_S();
-			if (UniLoginInfo.ContainsKey(category))
+			if (UniLoginInfo.ContainsKey(category) && UniLoginInfo[category] != null)
 			{
 				retUserLoginIDInfo = UniLoginInfo[category].UniCurrentLoginInfo.stUserLoginIDInfo;
 			}
@@ -660,7 +667,7 @@ namespace LanraBex.GG.PlayerControl
 		//设置当前宇视平台登录者的ID
 		private static void SetCurrentUserLoginIDWithUni(CameraCatetory category, USER_LOGIN_ID_INFO_S usrLoginID)
 		{
-			if (UniLoginInfo.ContainsKey(category))
+			if (UniLoginInfo.ContainsKey(category) && UniLoginInfo[category] != null)
 			{
 				LOGIN_INFO_S tmpLoginInfo = UniLoginInfo[category].UniCurrentLoginInfo;
 				tmpLoginInfo.stUserLoginIDInfo = usrLoginID;
@@ -1056,7 +1063,7 @@ namespace LanraBex.GG.PlayerControl
 						SetCurrentUserLoginIDWithUni(this.currentCameraCatetory, tmpLoginId);
 						this.UniCurrentChannelCodeBytesForVod = null;
 					}
-					this.recordInfosForUni = OnQueryRecordWithStructListForUni(cameraCode, startTime, endTime);
+					this.recordInfosForUni = OnQueryRecordWithStructListForUni(this.currentCameraCatetory, cameraCode, startTime, endTime);
 					if (this.recordInfosForUni == null || this.recordInfosForUni.Count < 1)
 					{
 						resultMessage.ErrorMessage = "未查询到摄像机在选中时间段内的任务录像";
@@ -1114,7 +1121,8 @@ namespace LanraBex.GG.PlayerControl
 						return resultMessage;
 					}
 					LogProvider.LogDebug("正在设置宇视摄像机回放视频的播放器...成功!", null);
-					IntPtr callBackPointer = Marshal.GetFunctionPointerForDelegate(new UniViewSDK.StreamCallbackPf(this.OnCallPackForUni));
+					this.uniDecodeVideoCallback = new UniViewSDK.StreamCallbackPf(this.OnCallPackForUni);
+					IntPtr callBackPointer = Marshal.GetFunctionPointerForDelegate(this.uniDecodeVideoCallback);
 					UniViewSDK.IMOS_SetDecodeVideoDataCB(ref tmpLoginId, this.UniCurrentChannelCodeBytesForVod, callBackPointer,true, 0);
 					SetCurrentUserLoginIDWithUni(this.currentCameraCatetory, tmpLoginId);
 					LogProvider.LogDebug("正在回放宇视摄像机视频...", null);
@@ -1478,7 +1486,7 @@ namespace LanraBex.GG.PlayerControl
 			}
 		}
 		//查询从startTime到endTime间的录像文件信息
-		private List<RECORD_FILE_INFO_S> OnQueryRecordWithStructListForUni(string cameraCode, DateTime startTime, DateTime endTime)
+		private List<RECORD_FILE_INFO_S> OnQueryRecordWithStructListForUni(CameraCatetory category, string cameraCode, DateTime startTime, DateTime endTime)
 		{
 			List<RECORD_FILE_INFO_S> retList = new List<RECORD_FILE_INFO_S>();
 			try
@@ -1507,13 +1515,15 @@ namespace LanraBex.GG.PlayerControl
 				{
 					sQueryPageInfo.ulPageFirstRowNumber = nRowCntOfPage;
 					sQueryPageInfo.ulPageRowNum = 30U;
-					USER_LOGIN_ID_INFO_S tmpLoginID = GetCurrentUserLoginIDWithUni(this.currentCameraCatetory);
+					USER_LOGIN_ID_INFO_S tmpLoginID = GetCurrentUserLoginIDWithUni(category);
 					uint retVal;
                     retVal = UniViewSDK.IMOS_RecordRetrieval(ref tmpLoginID, ref recQuery, ref sQueryPageInfo, pOutPageInfo, pOutRecordList);
 					
-					SetCurrentUserLoginIDWithUni(this.currentCameraCatetory, tmpLoginID);
+					SetCurrentUserLoginIDWithUni(category, tmpLoginID);
 					if (retVal != 0)
 					{
+						Marshal.FreeHGlobal(pOutRecordList);
+						Marshal.FreeHGlobal(pOutPageInfo);
 						return retList;
 					}
 					RSP_PAGE_INFO_S retPageInfo = (RSP_PAGE_INFO_S)Marshal.PtrToStructure(pOutPageInfo, typeof(RSP_PAGE_INFO_S));
@@ -1526,6 +1536,8 @@ namespace LanraBex.GG.PlayerControl
 					}
 					nRowCntOfPage += retPageInfo.ulRowNum;
 				} while (tmp > nRowCntOfPage);
+				Marshal.FreeHGlobal(pOutRecordList);
+				Marshal.FreeHGlobal(pOutPageInfo);
 			}
 			catch (Exception ex)
 			{
@@ -1565,13 +1577,13 @@ namespace LanraBex.GG.PlayerControl
 				{
 					string channelCode = Marshal.PtrToStringAnsi(pWndInfo);
 					channelCodeBytes = Encoding.UTF8.GetBytes(channelCode);
-					Marshal.FreeHGlobal(pWndInfo);
 					LogProvider.LogDebug("系统正在获取视频通道信息...成功!", null);
 				}
 				else
 				{
 					LogProvider.LogError(string.Format("系统正在获取视频通道信息...失败! 错误编码:{0}", ret), null);
 				}
+				Marshal.FreeHGlobal(pWndInfo);
 			}
 			catch (Exception ex)
 			{
@@ -1598,7 +1610,7 @@ namespace LanraBex.GG.PlayerControl
 			resultMessage.ErrorMessage = "海康录像下载失败";
 			try
 			{
-				if (CheckIsHikCamera(this.currentCameraCatetory))
+				if (CheckIsHikCamera(category))
 				{
 					this.fileNameForDownLoadWithHik = filePath;
 					string resultXml = QueryVidioRecordsXml(cameraCode, startTime, endTime);
@@ -1640,7 +1652,7 @@ namespace LanraBex.GG.PlayerControl
 				else
 				{
 					LogProvider.LogDebug(string.Format("正在查询宇视频视频: {0}; 开始时间：{1}-->{2}", cameraCode, startTime, endTime), null);
-					List<RECORD_FILE_INFO_S> list = OnQueryRecordWithStructListForUni(cameraCode, startTime, endTime);
+					List<RECORD_FILE_INFO_S> list = OnQueryRecordWithStructListForUni(category, cameraCode, startTime, endTime);
 					LogProvider.LogDebug(string.Format("正在查询宇视频视频: {0}; 开始时间：{1}-->{2}.. 查询到视频数量:{3}", cameraCode, startTime, endTime, list.Count), null);
 					if (list.Count > 0)
 					{
@@ -1805,7 +1817,7 @@ namespace LanraBex.GG.PlayerControl
 		private XmlNode CreateXmlNode(XmlDocument xmlDoc, string elementName, string innerXml)
 		{
 			XmlElement xmlNode = xmlDoc.CreateElement(elementName);
-			xmlNode.InnerXml = innerXml;
+			xmlNode.InnerText = innerXml;
 			return xmlNode;
 		}
         //根据摄像机编号及下载的文件开始时间及结束时间进行下载
@@ -1886,7 +1898,7 @@ namespace LanraBex.GG.PlayerControl
 						SetCurrentUserLoginIDWithUni(category, tmpLoginID);
 						if (ret != 0)
 						{
-							if (ret != 1883 && currentPos > 0.9)
+							if (ret != 1883)
 							{
 								restoreFlag = true;
 								LogProvider.LogError("下载宇视摄像机的视频失败. 错误编码: " + ret.ToString(), null);
@@ -1967,6 +1979,8 @@ namespace LanraBex.GG.PlayerControl
 						if (ulRet != 0)
 						{
 							LogProvider.LogDebug(string.Format("向宇视平台查询摄像机:{0}从{1:yyyy-MM-dd HH:mm:ss}至{2:yyyy-MM-dd HH:mm:ss}的远程回远视频失败! 失败原因是:系统未登录到宇视视频平台! 错误代码为:{3}", cameraCode, startTime, endTime, ulRet), null);
+							Marshal.FreeHGlobal(pOutRecordList);
+							Marshal.FreeHGlobal(pOutPageInfo);
 							return retList;
 						}
 						RSP_PAGE_INFO_S retPageInfo = (RSP_PAGE_INFO_S)Marshal.PtrToStructure(pOutPageInfo, typeof(RSP_PAGE_INFO_S));
@@ -1985,6 +1999,8 @@ namespace LanraBex.GG.PlayerControl
 						}
 						nRowCntOfPage += retPageInfo.ulRowNum;
 					} while (tmp > nRowCntOfPage);
+					Marshal.FreeHGlobal(pOutRecordList);
+					Marshal.FreeHGlobal(pOutPageInfo);
 				}
 			}
 			catch (Exception ex)
@@ -2185,9 +2201,10 @@ namespace LanraBex.GG.PlayerControl
 				loginInfo.UniCurrentLoginInfo = tmpLoginInfo;
 				SetCurrentLoginInfoWithUni(this.currentCameraCatetory, loginInfo);
 
+				string szTime = ret == 0 ? Marshal.PtrToStringAnsi(curTime) : null;
+				Marshal.FreeHGlobal(curTime);
 				if (ret == 0)
 				{
-					string szTime = Marshal.PtrToStringAnsi(curTime);
 					if (String.IsNullOrEmpty(szTime.TrimEnd('\0'))) return;
 					DateTime currentPlayTime = Convert.ToDateTime(szTime);
 					TimeSpan playedTimeSpan = currentPlayTime - this.UniReplayBeginTime;

@@ -116,8 +116,8 @@ namespace LanraBex.GG.PlayerControl
         {
             MaxRow = maxRow;
             MaxCol = maxCol;
-            top = (int)Math.Ceiling((double)((MaxRow - 3) / 2));
-            left = (int)Math.Ceiling((double)((MaxCol - 3) / 2));
+            top = (int)Math.Ceiling((double)(MaxRow - 3) / 2);
+            left = (int)Math.Ceiling((double)(MaxCol - 3) / 2);
 
             Grid.BuildCells(maxRow, maxCol);
             for (int row = 0; row < maxRow; row++)

@@ -96,7 +96,6 @@ namespace LanraBex.GG.PlayerControl
 
                 CameraCode = cameraCode;
                 currentCameraCatetory = category;
-                IsLiveVedioPlaying = false;
                 StreamType = streamType;
 
                 if (string.IsNullOrEmpty(streamType))
@@ -346,6 +345,9 @@ namespace LanraBex.GG.PlayerControl
             if (stopCameraVideoErrorCode != 0)
             {
                 LogProvider.LogDebug(String.Format("摄像头{0}的停止实时视频失败！", CameraCode));
+                //状态已标记为停止, 仍释放通道(码率定时器随之停止)
+                UniViewSDK.IMOS_FreeChannelCode(ref id, channelCodeBytes);
+                UniCurrentChannelCodeBytesForLive = null;
                 return Message("正在停止实时视频失败");
             }
 
