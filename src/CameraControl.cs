@@ -1121,7 +1121,7 @@ namespace LanraBex.GG.PlayerControl
 						return resultMessage;
 					}
 					LogProvider.LogDebug("正在设置宇视摄像机回放视频的播放器...成功!", null);
-					this.uniDecodeVideoCallback = new UniViewSDK.StreamCallbackPf(this.OnCallPackForUni);
+					this.uniDecodeVideoCallback = new UniViewSDK.StreamCallbackPf(this.OnDecodeVideoForUni);
 					IntPtr callBackPointer = Marshal.GetFunctionPointerForDelegate(this.uniDecodeVideoCallback);
 					UniViewSDK.IMOS_SetDecodeVideoDataCB(ref tmpLoginId, this.UniCurrentChannelCodeBytesForVod, callBackPointer,true, 0);
 					SetCurrentUserLoginIDWithUni(this.currentCameraCatetory, tmpLoginId);
@@ -1162,7 +1162,7 @@ namespace LanraBex.GG.PlayerControl
 			}
 		}
 		//宇视回放视频的解码回调函数
-		private void OnCallPackForUni(ref USER_LOGIN_ID_INFO_S stUserLoginInfo, byte[] pcChannelCode, XP_PICTURE_DATA_S pstParseVideoData, int lUserParam, int lReserved)
+		private void OnDecodeVideoForUni(ref USER_LOGIN_ID_INFO_S stUserLoginInfo, byte[] pcChannelCode, XP_PICTURE_DATA_S pstParseVideoData, int lUserParam, int lReserved)
 		{
 		}
 		//回放时的快进快退功能
@@ -1188,9 +1188,9 @@ namespace LanraBex.GG.PlayerControl
 				}
 				else
 				{
-					XP_PLAY_STATUS_E landSpeed = (XP_PLAY_STATUS_E)Enum.Parse(typeof(XP_PLAY_STATUS_E), "XP_PLAY_STATUS" + playSpeed);
+					XP_PLAY_STATUS_E playStatus = (XP_PLAY_STATUS_E)Enum.Parse(typeof(XP_PLAY_STATUS_E), "XP_PLAY_STATUS" + playSpeed);
 					USER_LOGIN_ID_INFO_S tmpLoginID = GetCurrentUserLoginIDWithUni(this.currentCameraCatetory);
-					uint ret = UniViewSDK.IMOS_SetPlaySpeed(ref tmpLoginID, this.UniCurrentChannelCodeBytesForVod, (uint)landSpeed);
+					uint ret = UniViewSDK.IMOS_SetPlaySpeed(ref tmpLoginID, this.UniCurrentChannelCodeBytesForVod, (uint)playStatus);
 					SetCurrentUserLoginIDWithUni(this.currentCameraCatetory, tmpLoginID);
 					if (ret != 0)
 					{
@@ -1530,8 +1530,8 @@ namespace LanraBex.GG.PlayerControl
 					tmp = retPageInfo.ulTotalRowNum;
 					for (int i = 0; (long)i < (long)((ulong)retPageInfo.ulRowNum); i++)
 					{
-						IntPtr addPot = new IntPtr(pOutRecordList.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * i);
-						RECORD_FILE_INFO_S tmpRecordFileInfo = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(addPot, typeof(RECORD_FILE_INFO_S));
+						IntPtr recordPtr = new IntPtr(pOutRecordList.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * i);
+						RECORD_FILE_INFO_S tmpRecordFileInfo = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(recordPtr, typeof(RECORD_FILE_INFO_S));
 						retList.Add(tmpRecordFileInfo);
 					}
 					nRowCntOfPage += retPageInfo.ulRowNum;
@@ -1636,17 +1636,17 @@ namespace LanraBex.GG.PlayerControl
 					else
 					{
 						string szName = downloadParam.sCamIndex + "_" + startTime.ToString("yyyyMMddHHmmss") + "-" + startTime.ToString("yyyyMMddHHmmss");
-						HikFileInfoForDownload onFileInformationGet = new HikFileInfoForDownload();
-						onFileInformationGet.FilePath = Path.GetFullPath(Path.Combine(filePath, szName));
-						onFileInformationGet.IncludeInFileName = cameraCode;
-						onFileInformationGet.FileSize = fileSize;
-						onFileInformationGet.TimeForDownloadStart = startDownload;
+						HikFileInfoForDownload fileInfo = new HikFileInfoForDownload();
+						fileInfo.FilePath = Path.GetFullPath(Path.Combine(filePath, szName));
+						fileInfo.IncludeInFileName = cameraCode;
+						fileInfo.FileSize = fileSize;
+						fileInfo.TimeForDownloadStart = startDownload;
 						Thread threadOnMonitor = new Thread(new ParameterizedThreadStart(this.OnMonitorProcessForDownload));
 						threadOnMonitor.IsBackground = true;
-						threadOnMonitor.Start(onFileInformationGet);
+						threadOnMonitor.Start(fileInfo);
 						resultMessage.IsSuccess = true;
 						resultMessage.ErrorMessage = string.Empty;
-						resultMessage.FileName = onFileInformationGet.FilePath;
+						resultMessage.FileName = fileInfo.FilePath;
 					}
 				}
 				else
@@ -1672,12 +1672,12 @@ namespace LanraBex.GG.PlayerControl
 		{
 			try
 			{
-				HikFileInfoForDownload tupleObj = obj as HikFileInfoForDownload;
-				string fullFileName = this.GetFileFullName(tupleObj.FilePath, tupleObj.IncludeInFileName, tupleObj.TimeForDownloadStart);
+				HikFileInfoForDownload fileInfo = obj as HikFileInfoForDownload;
+				string fullFileName = this.GetFileFullName(fileInfo.FilePath, fileInfo.IncludeInFileName, fileInfo.TimeForDownloadStart);
                 if (String.IsNullOrWhiteSpace(fullFileName)) return;
 				long currentPos = 0L;
 				DateTime lastModifiedTime = DateTime.Now;
-				while (currentPos < tupleObj.FileSize && lastModifiedTime > DateTime.Now.AddSeconds(-20.0))
+				while (currentPos < fileInfo.FileSize && lastModifiedTime > DateTime.Now.AddSeconds(-20.0))
 				{
 					FileInfo realFileInfo = new FileInfo(fullFileName);
 					long newPos = realFileInfo.Length;
@@ -1687,7 +1687,7 @@ namespace LanraBex.GG.PlayerControl
 						currentPos = newPos;
 						if (this.OnDownloadPos != null)
 						{
-							this.OnDownloadPos(fullFileName, 1.0 * (double)currentPos / (double)tupleObj.FileSize);
+							this.OnDownloadPos(fullFileName, 1.0 * (double)currentPos / (double)fileInfo.FileSize);
 						}
 					}
 					else
@@ -1987,8 +1987,8 @@ namespace LanraBex.GG.PlayerControl
 						tmp = retPageInfo.ulTotalRowNum;
 						for (int i = 0; (long)i < (long)((ulong)retPageInfo.ulRowNum); i++)
 						{
-							IntPtr addPot = new IntPtr(pOutRecordList.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * i);
-							RECORD_FILE_INFO_S tmpRecordFileInfo = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(addPot, typeof(RECORD_FILE_INFO_S));
+							IntPtr recordPtr = new IntPtr(pOutRecordList.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * i);
+							RECORD_FILE_INFO_S tmpRecordFileInfo = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(recordPtr, typeof(RECORD_FILE_INFO_S));
 							retList.Add(new RecordFileInfo
 							{
 								Name = Encoding.Default.GetString(tmpRecordFileInfo.szFileName).Trim('\0'),

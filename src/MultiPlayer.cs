@@ -238,14 +238,14 @@ namespace LanraBex.GG.PlayerControl
         {
             var camera = GetCache(rowIndex, colIndex) as ICamera;
             string code = camera.CameraCode;
-            CameraCatetory categoryStr = camera.currentCameraCatetory;
+            CameraCatetory category = camera.currentCameraCatetory;
             string streamType = camera.StreamType;
 
             if (view == ViewType.MaxView)
                 streamType = ConfigProvider.UniCodeStreamMain;
 
             SpecialSwitch(view);
-            CameraManage.PlaySpecial(SpecialCamera, code, categoryStr, streamType);
+            CameraManage.PlaySpecial(SpecialCamera, code, category, streamType);
             SpecialCamera.Visible = true;
         }
 

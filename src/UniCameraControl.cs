@@ -170,9 +170,9 @@ namespace LanraBex.GG.PlayerControl
         /// <returns></returns>
         private bool ValidUser()
         {
-            var well = UniManage.GetCurrentLoginInfoWithUni(currentCameraCatetory);
+            var loginInfo = UniManage.GetCurrentLoginInfoWithUni(currentCameraCatetory);
 
-            if (well == null || well.UniLoginErrorCode != 0)
+            if (loginInfo == null || loginInfo.UniLoginErrorCode != 0)
             {
                 LogProvider.LogDebug("尚未成功登录到宇视平台");
                 return false;
@@ -313,8 +313,8 @@ namespace LanraBex.GG.PlayerControl
             try
             {
                 LogProvider.LogDebug("系统正在获取视频通道信息...");
-                var well = UniManage.GetCurrentUserLoginIDWithUni(currentCameraCatetory);
-                rs = UniManage.GetChannelCodeForUni(ref well);
+                var loginID = UniManage.GetCurrentUserLoginIDWithUni(currentCameraCatetory);
+                rs = UniManage.GetChannelCodeForUni(ref loginID);
                 LogProvider.LogDebug("系统正在获取视频通道信息..." + (rs == null ? "失败" : "成功") + "!");
             }
             catch (System.Exception exc)

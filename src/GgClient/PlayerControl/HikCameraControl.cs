@@ -521,14 +521,14 @@ namespace LanraBex.GG.PlayerControl
                     totalRow = rspPageInfo.ulTotalRowNum;
                     for (var j = 0; j < rspPageInfo.ulRowNum; j++)
                     {
-                        var bb = new IntPtr(recordFileInfos.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * j);
-                        var aa = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(bb, typeof(RECORD_FILE_INFO_S));
+                        var recordPtr = new IntPtr(recordFileInfos.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * j);
+                        var record = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(recordPtr, typeof(RECORD_FILE_INFO_S));
                         result.Add(new RecordFileInfo()
                         {
-                            Name = Encoding.Default.GetString(aa.szFileName).Trim('\0'),
-                            BeginTime = DateTime.Parse(Encoding.Default.GetString(aa.szStartTime)),
-                            EndTime = DateTime.Parse(Encoding.Default.GetString(aa.szEndTime)),
-                            FileSize = (int)aa.ulSize
+                            Name = Encoding.Default.GetString(record.szFileName).Trim('\0'),
+                            BeginTime = DateTime.Parse(Encoding.Default.GetString(record.szStartTime)),
+                            EndTime = DateTime.Parse(Encoding.Default.GetString(record.szEndTime)),
+                            FileSize = (int)record.ulSize
                         });
                     }
                     startRow += rspPageInfo.ulRowNum;
@@ -950,9 +950,9 @@ namespace LanraBex.GG.PlayerControl
                     downloadParam.sSegUrl = downloadXmlString;
 
                     var startDownloadTime = DateTime.Now;
-                    var dretResult = HikVisionSDK.HikPt_DownloadCenter(ref downloadParam);
+                    var downloadResult = HikVisionSDK.HikPt_DownloadCenter(ref downloadParam);
 
-                    if (dretResult != 0)
+                    if (downloadResult != 0)
                     {
                         result.IsSuccess = false; result.ErrorMessage = "海康录像下载失败";
 
@@ -969,9 +969,9 @@ namespace LanraBex.GG.PlayerControl
                         fileInfo.IncludeInFileName = cameraCode;
                         fileInfo.FileSize = fileSize;
                         fileInfo.TimeForDownloadStart = startDownloadTime;
-                        var threadPero = new Thread(OnMonitorProcessForDownload);
-                        threadPero.IsBackground = true;
-                        threadPero.Start(fileInfo);
+                        var monitorThread = new Thread(OnMonitorProcessForDownload);
+                        monitorThread.IsBackground = true;
+                        monitorThread.Start(fileInfo);
 
                         result.IsSuccess = true;
                         result.ErrorMessage = string.Empty;
@@ -1638,7 +1638,7 @@ namespace LanraBex.GG.PlayerControl
                 }
                 LogProvider.LogDebug("正在设置宇视摄像机回放视频的播放器...成功!");
 
-                this.uniDecodeVideoCallback = new UniViewSDK.StreamCallbackPf(OnCallPackForUni);
+                this.uniDecodeVideoCallback = new UniViewSDK.StreamCallbackPf(OnDecodeVideoForUni);
                 IntPtr decodeCallbackPtr = Marshal.GetFunctionPointerForDelegate(this.uniDecodeVideoCallback);
                 UniViewSDK.IMOS_SetDecodeVideoDataCB(ref tmpLoginID, this.UniCurrentChannelCodeBytesForVod, decodeCallbackPtr, true, 0);
                 SetCurrentUserLoginIDWithUni(currentCameraCatetory, tmpLoginID);
@@ -1684,7 +1684,7 @@ namespace LanraBex.GG.PlayerControl
             }
         }
 
-        private void OnCallPackForUni(ref USER_LOGIN_ID_INFO_S stUserLoginInfo, byte[] pcChannelCode, XP_PICTURE_DATA_S pstParseVideoData, int lUserParam, int lReserved)
+        private void OnDecodeVideoForUni(ref USER_LOGIN_ID_INFO_S stUserLoginInfo, byte[] pcChannelCode, XP_PICTURE_DATA_S pstParseVideoData, int lUserParam, int lReserved)
         {
         }
 
@@ -2347,12 +2347,12 @@ namespace LanraBex.GG.PlayerControl
         public override bool Equals(object obj)
         {
 
-            var acq = obj as HikCameraControl;
-            if (acq == null)
+            var camera = obj as HikCameraControl;
+            if (camera == null)
             {
                 return false;
             }
-            if (acq.CameraCode != this.CameraCode)
+            if (camera.CameraCode != this.CameraCode)
             {
                 return false;
             }

@@ -158,22 +158,22 @@ namespace LanraBex.GG.PlayerControl
             //退出登录的成功与否,影响到是否退出宇视SDK.
             var uniLoginInfoKeys = UniLoginInfo.Keys.ToList();
             foreach (var cameraType in uniLoginInfoKeys) {
-                var ul = UniLoginInfo[cameraType];
-                if (ul != null && ul.UniStartPlayerResult == 0)
+                var loginResult = UniLoginInfo[cameraType];
+                if (loginResult != null && loginResult.UniStartPlayerResult == 0)
                 {
-                    var uniLoginInfo = ul.UniCurrentLoginInfo;
+                    var uniLoginInfo = loginResult.UniCurrentLoginInfo;
                     var stopResult = StopPlayer(ref uniLoginInfo.stUserLoginIDInfo);
-                    if (stopResult) ul.UniStartPlayerResult = 1;
-                    ul.UniCurrentLoginInfo = uniLoginInfo;
+                    if (stopResult) loginResult.UniStartPlayerResult = 1;
+                    loginResult.UniCurrentLoginInfo = uniLoginInfo;
                     LogProvider.LogDebug("正在停止宇视的播放器,并回收为SDK分配的通道..." + (stopResult ? "成功" : "失败") + "!");
                 }
 
-                if (ul != null && ul.UniLoginErrorCode == 0) {//只有当登录成功的情况下才退出
-                    var uniLoginInfo = ul.UniCurrentLoginInfo;
+                if (loginResult != null && loginResult.UniLoginErrorCode == 0) {//只有当登录成功的情况下才退出
+                    var uniLoginInfo = loginResult.UniCurrentLoginInfo;
                     uint uniErrorCode;
                     var loginOutResult = LogoutPlat(ref uniLoginInfo, out uniErrorCode);
-                    if (loginOutResult) ul.UniLoginErrorCode = 1;
-                    ul.UniCurrentLoginInfo = uniLoginInfo;
+                    if (loginOutResult) loginResult.UniLoginErrorCode = 1;
+                    loginResult.UniCurrentLoginInfo = uniLoginInfo;
                     LogProvider.LogDebug("正在退出宇视的平台登录..." + (loginOutResult ? "成功" : "失败") + "!");
                 }
             }
