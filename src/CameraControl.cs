@@ -1098,7 +1098,7 @@ namespace LanraBex.GG.PlayerControl
 					LogProvider.LogDebug("正在查询摄像机回放视频的URL信息...成功!", null);
 					LogProvider.LogDebug("正在打开宇视摄像机回放视频流...", null);
 					this.UniCurrentChannelCodeBytesForVod = this.GetChannelCodeForUni();
-					ret = UniViewSDK.IMOS_OpenVodStream(ref tmpLoginId, this.UniCurrentChannelCodeBytesForVod, urlResult.szURL, urlResult.stVodSeverIP.szServerIp, urlResult.stVodSeverIP.usServerPort, 1);
+					ret = UniViewSDK.IMOS_OpenVodStream(ref tmpLoginId, this.UniCurrentChannelCodeBytesForVod, urlResult.szURL, urlResult.stVodSeverIP.szServerIp, urlResult.stVodSeverIP.usServerPort, (uint)XP_PROTOCOL_E.XP_PROTOCOL_TCP);
 					SetCurrentUserLoginIDWithUni(this.currentCameraCatetory, tmpLoginId);
 					if (ret != 0)
 					{
@@ -1174,7 +1174,7 @@ namespace LanraBex.GG.PlayerControl
 				if (CheckIsHikCamera(this.currentCameraCatetory))
 				{
 					long lSpSize = GetSpeedParamForHik(playSpeed);
-					int nResult = HikVisionSDK.HikPt_PlayBackControl(this.playBackLInstanceForHik, 10003, lSpSize);
+					int nResult = HikVisionSDK.HikPt_PlayBackControl(this.playBackLInstanceForHik, HikCameraControl.HikPlayBackSpeed, lSpSize);
 					if (nResult != 0)
 					{
 						LogHikError("海康摄像头快进快退失败");
@@ -1275,7 +1275,7 @@ namespace LanraBex.GG.PlayerControl
 				}
 				if (CheckIsHikCamera(this.currentCameraCatetory))
 				{
-					int ret = HikVisionSDK.HikPt_PlayBackControl(this.playBackLInstanceForHik, 10002, 0L);
+					int ret = HikVisionSDK.HikPt_PlayBackControl(this.playBackLInstanceForHik, HikCameraControl.HikPlayBackPause, 0L);
 					if (ret != 0)
 					{
 						LogHikError("暂停录像回放失败!");
@@ -1337,7 +1337,7 @@ namespace LanraBex.GG.PlayerControl
 				}
 				if (CheckIsHikCamera(this.currentCameraCatetory))
 				{
-					int ret = HikVisionSDK.HikPt_PlayBackControl(this.playBackLInstanceForHik, 10001, 0L);
+					int ret = HikVisionSDK.HikPt_PlayBackControl(this.playBackLInstanceForHik, HikCameraControl.HikPlayBackResume, 0L);
 					if (ret != 0)
 					{
 						resultMessage = new ResultMessage()
@@ -1554,7 +1554,7 @@ namespace LanraBex.GG.PlayerControl
 			buffer.Initialize();
 			long t1 = GetTotalSeconds(beginTime);
 			long t2 = GetTotalSeconds(endTime);
-			int ret = HikVisionSDK.HikPt_QueryRecord(cameraCode, t1, t2, buffer, bufferSize, 255U, 0);
+			int ret = HikVisionSDK.HikPt_QueryRecord(cameraCode, t1, t2, buffer, bufferSize, (uint)HIK_RECORD_TYPE.HIK_RECTYPE_ALL, 0);
 			LogProvider.LogDebug("正在查询录像...完成。返回值： " + ret.ToString(), null);
 			if (ret != -1)
 			{
@@ -1856,7 +1856,7 @@ namespace LanraBex.GG.PlayerControl
 					resultMessage.ErrorMessage = "宇视平台获取文件URL失败";
 					return resultMessage;
 				}
-				ret = UniViewSDK.IMOS_OpenDownload(ref tmpLoginID, urlInfo.szURL, urlInfo.stVodSeverIP.szServerIp, urlInfo.stVodSeverIP.usServerPort, 0, 0, Encoding.Default.GetBytes(fileName), 0, downloadSessionID);
+				ret = UniViewSDK.IMOS_OpenDownload(ref tmpLoginID, urlInfo.szURL, urlInfo.stVodSeverIP.szServerIp, urlInfo.stVodSeverIP.usServerPort, XP_PROTOCOL_E.XP_PROTOCOL_UDP, XP_DOWN_MEDIA_SPEED_E.XP_DOWN_MEDIA_SPEED_ONE, Encoding.Default.GetBytes(fileName), XP_MEDIA_FILE_FORMAT_E.XP_MEDIA_FILE_TS, downloadSessionID);
 				SetCurrentUserLoginIDWithUni(category, tmpLoginID);
 				if (ret != 0)
 				{
@@ -2024,7 +2024,7 @@ namespace LanraBex.GG.PlayerControl
 			int bufferSize = 204800;
 			byte[] buffer = new byte[bufferSize];
 			buffer.Initialize();
-			int ret = HikVisionSDK.HikPt_QueryRecord(cameraCode, t1, t2, buffer, bufferSize, 255U, 0);
+			int ret = HikVisionSDK.HikPt_QueryRecord(cameraCode, t1, t2, buffer, bufferSize, (uint)HIK_RECORD_TYPE.HIK_RECTYPE_ALL, 0);
 			LogProvider.LogDebug("正在查询录像...完成。返回值： " + ret.ToString(), null);
 			if (ret != -1)
 			{
@@ -2046,7 +2046,7 @@ namespace LanraBex.GG.PlayerControl
 			int bufferSize = 204800;
 			byte[] buffer = new byte[bufferSize];
 			buffer.Initialize();
-			int ret = HikVisionSDK.HikPt_QueryRecord(cameraCode, t1, t2, buffer, bufferSize, 255U, 0);
+			int ret = HikVisionSDK.HikPt_QueryRecord(cameraCode, t1, t2, buffer, bufferSize, (uint)HIK_RECORD_TYPE.HIK_RECTYPE_ALL, 0);
 			if (ret == -1)
 			{
 				return string.Empty;

@@ -25,9 +25,9 @@ namespace LanraBex.GG.PlayerControl
         private static List<HikCameraControl> GlobalCameraControls = new List<HikCameraControl>();
         private static Dictionary<CameraCatetory, LoginResultWithUni> UniLoginInfo = new Dictionary<CameraCatetory, LoginResultWithUni>();
 
-        private const int HikPlayBackResume = 10001;
-        private const int HikPlayBackPause = 10002;
-        private const int HikPlayBackSpeed = 10003;
+        internal const int HikPlayBackResume = 10001;
+        internal const int HikPlayBackPause = 10002;
+        internal const int HikPlayBackSpeed = 10003;
 
         private readonly Dictionary<string, int> hikStreamType = new Dictionary<string, int>()
         {
@@ -561,7 +561,7 @@ namespace LanraBex.GG.PlayerControl
             byte[] recordInfoByteBuffer = new byte[bufferLenth];
             recordInfoByteBuffer.Initialize();
 
-            int recordInfoResult = HikVisionSDK.HikPt_QueryRecord(cameraCode, startTimeSecond, endTimeSecond, recordInfoByteBuffer, bufferLenth, 255, 0);
+            int recordInfoResult = HikVisionSDK.HikPt_QueryRecord(cameraCode, startTimeSecond, endTimeSecond, recordInfoByteBuffer, bufferLenth, (uint)HIK_RECORD_TYPE.HIK_RECTYPE_ALL, 0);
             LogProvider.LogDebug(@"正在查询录像...完成。返回值： " + recordInfoResult);
             if (recordInfoResult != -1)
             {
@@ -587,7 +587,7 @@ namespace LanraBex.GG.PlayerControl
             int bufferLenth = 204800; //200k
             byte[] recordInfoByteBuffer = new byte[bufferLenth];
             recordInfoByteBuffer.Initialize();
-            int recordInfoResult = HikVisionSDK.HikPt_QueryRecord(cameraCode, startTimeSecond, endTimeSecond, recordInfoByteBuffer, bufferLenth, 255, 0);
+            int recordInfoResult = HikVisionSDK.HikPt_QueryRecord(cameraCode, startTimeSecond, endTimeSecond, recordInfoByteBuffer, bufferLenth, (uint)HIK_RECORD_TYPE.HIK_RECTYPE_ALL, 0);
             if (recordInfoResult == -1)
             {
                 result = string.Empty;
@@ -1207,7 +1207,7 @@ namespace LanraBex.GG.PlayerControl
                 }
 
                 //open download channel
-                ulRet = UniViewSDK.IMOS_OpenDownload(ref tmpLoginID, urlInfo2.szURL, urlInfo2.stVodSeverIP.szServerIp, urlInfo2.stVodSeverIP.usServerPort, 0, 0, Encoding.Default.GetBytes(fileName), 0, szDownloadId);
+                ulRet = UniViewSDK.IMOS_OpenDownload(ref tmpLoginID, urlInfo2.szURL, urlInfo2.stVodSeverIP.szServerIp, urlInfo2.stVodSeverIP.usServerPort, XP_PROTOCOL_E.XP_PROTOCOL_UDP, XP_DOWN_MEDIA_SPEED_E.XP_DOWN_MEDIA_SPEED_ONE, Encoding.Default.GetBytes(fileName), XP_MEDIA_FILE_FORMAT_E.XP_MEDIA_FILE_TS, szDownloadId);
 
                 SetCurrentUserLoginIDWithUni(category, tmpLoginID);
                 if (ulRet != 0)
@@ -1613,7 +1613,7 @@ namespace LanraBex.GG.PlayerControl
 
                 LogProvider.LogDebug("正在打开宇视摄像机回放视频流...");
                 this.UniCurrentChannelCodeBytesForVod = GetChannelCodeForUni();
-                uint openResult = UniViewSDK.IMOS_OpenVodStream(ref tmpLoginID, this.UniCurrentChannelCodeBytesForVod, urlInfo.szURL, urlInfo.stVodSeverIP.szServerIp, urlInfo.stVodSeverIP.usServerPort, 1);
+                uint openResult = UniViewSDK.IMOS_OpenVodStream(ref tmpLoginID, this.UniCurrentChannelCodeBytesForVod, urlInfo.szURL, urlInfo.stVodSeverIP.szServerIp, urlInfo.stVodSeverIP.usServerPort, (uint)XP_PROTOCOL_E.XP_PROTOCOL_TCP);
                 SetCurrentUserLoginIDWithUni(currentCameraCatetory, tmpLoginID);
                 if (openResult != 0)
                 {
@@ -2027,7 +2027,7 @@ namespace LanraBex.GG.PlayerControl
             recordInfoByteBuffer.Initialize();
             long startTimeSecond = GetTotalSeconds(beginTime);
             long endTimeSecond = GetTotalSeconds(endTime);
-            int recordInfoResult = HikVisionSDK.HikPt_QueryRecord(cameraCode, startTimeSecond, endTimeSecond, recordInfoByteBuffer, bufferLenth, 255, 0);
+            int recordInfoResult = HikVisionSDK.HikPt_QueryRecord(cameraCode, startTimeSecond, endTimeSecond, recordInfoByteBuffer, bufferLenth, (uint)HIK_RECORD_TYPE.HIK_RECTYPE_ALL, 0);
             LogProvider.LogDebug(@"正在查询录像...完成。返回值： " + recordInfoResult);
             if (recordInfoResult != -1)
             {
