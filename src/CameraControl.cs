@@ -707,7 +707,6 @@ namespace LanraBex.GG.PlayerControl
 		public ResultMessage GetScreenShot()
 		{
 			ResultMessage resultMessage = new ResultMessage();
-			ResultMessage result;
 			try
 			{
 				LogProvider.LogDebug(String.Format("启动对实时视频:{0}的截图程序...", this.CameraCode), null);
@@ -719,7 +718,6 @@ namespace LanraBex.GG.PlayerControl
 						IsSuccess = false,
 						ErrorMessage = "没有发现可用的摄像机"
 					};
-					result = resultMessage;
 				}
 				else
 				{
@@ -752,8 +750,7 @@ namespace LanraBex.GG.PlayerControl
 									IsSuccess = false,
 									ErrorMessage = "海康摄像头实时视频截图失败"
 								};
-								result = resultMessage;
-								return result;
+								return resultMessage;
 							}
 							this.shotPicturePath = snapParam.szSaveFolder;
 						}
@@ -767,8 +764,7 @@ namespace LanraBex.GG.PlayerControl
 									IsSuccess = false,
 									ErrorMessage = "没有正在播放的视频"
 								};
-								result = resultMessage;
-								return result;
+								return resultMessage;
 							}
 							LogProvider.LogDebug("当前正在海康回放视频模式下截图...", null);
 							int ret = HikVisionSDK.HikPt_PlaybackSnapShot(this.playBackLInstanceForHik, ref snapParam, callBack, IntPtr.Zero);
@@ -786,8 +782,7 @@ namespace LanraBex.GG.PlayerControl
 									IsSuccess = false,
 									ErrorMessage = "海康摄像头回放视频截图失败"
 								};
-								result = resultMessage;
-								return result;
+								return resultMessage;
 							}
 							this.shotPicturePath = snapParam.szSaveFolder;
 						}
@@ -798,7 +793,6 @@ namespace LanraBex.GG.PlayerControl
 								IsSuccess = false,
 								ErrorMessage = "海康摄像头回放视频截图超时"
 							};
-							result = resultMessage;
 						}
 						else
 						{
@@ -823,7 +817,6 @@ namespace LanraBex.GG.PlayerControl
 									ErrorMessage = string.Empty
 								};
 							}
-							result = resultMessage;
 						}
 					}
 					else
@@ -838,7 +831,6 @@ namespace LanraBex.GG.PlayerControl
 								IsSuccess = false,
 								ErrorMessage = "尚未成功登录到宇视平台"
 							};
-							result = resultMessage;
 						}
 						else
 						{
@@ -850,7 +842,6 @@ namespace LanraBex.GG.PlayerControl
 									IsSuccess = false,
 									ErrorMessage = "没有找到摄像机的视频通道"
 								};
-								result = resultMessage;
 							}
 							else
 							{
@@ -863,7 +854,6 @@ namespace LanraBex.GG.PlayerControl
 										IsSuccess = false,
 										ErrorMessage = String.Format("摄像头编号:{0}转码失败!", this.CameraCode)
 									};
-									result = resultMessage;
 								}
 								else
 								{
@@ -890,7 +880,6 @@ namespace LanraBex.GG.PlayerControl
 											ErrorMessage = String.Format("摄像机:{0}截图失败! 错误编码:{1}", this.CameraCode, ret)
 										};
 									}
-									result = resultMessage;
 								}
 							}
 						}
@@ -900,9 +889,8 @@ namespace LanraBex.GG.PlayerControl
 			catch (Exception ex)
 			{
 				LogProvider.LogError(ex.ToString(),null);
-				result = resultMessage;
 			}
-			return result;
+			return resultMessage;
 		}
 		//清空目录下的文件内容
 		private void ClearFiles(string saveDir)
@@ -1005,8 +993,7 @@ namespace LanraBex.GG.PlayerControl
 		///</summary> 
 		public ResultMessage StartVod(CameraCatetory category, string cameraCode, DateTime startTime, DateTime endTime, bool isKeepingScreen = false)
 		{
-			ResultMessage resultMessage;
-			resultMessage = resultMessage = new ResultMessage();
+			ResultMessage resultMessage = new ResultMessage();
 			resultMessage.IsSuccess = false;
 			try
 			{
@@ -1516,8 +1503,7 @@ namespace LanraBex.GG.PlayerControl
 					sQueryPageInfo.ulPageFirstRowNumber = nRowCntOfPage;
 					sQueryPageInfo.ulPageRowNum = 30U;
 					USER_LOGIN_ID_INFO_S tmpLoginID = GetCurrentUserLoginIDWithUni(category);
-					uint retVal;
-                    retVal = UniViewSDK.IMOS_RecordRetrieval(ref tmpLoginID, ref recQuery, ref sQueryPageInfo, pOutPageInfo, pOutRecordList);
+					uint retVal = UniViewSDK.IMOS_RecordRetrieval(ref tmpLoginID, ref recQuery, ref sQueryPageInfo, pOutPageInfo, pOutRecordList);
 					
 					SetCurrentUserLoginIDWithUni(category, tmpLoginID);
 					if (retVal != 0)
@@ -1528,7 +1514,7 @@ namespace LanraBex.GG.PlayerControl
 					}
 					RSP_PAGE_INFO_S retPageInfo = (RSP_PAGE_INFO_S)Marshal.PtrToStructure(pOutPageInfo, typeof(RSP_PAGE_INFO_S));
 					tmp = retPageInfo.ulTotalRowNum;
-					for (int i = 0; (long)i < (long)((ulong)retPageInfo.ulRowNum); i++)
+					for (int i = 0; i < retPageInfo.ulRowNum; i++)
 					{
 						IntPtr recordPtr = new IntPtr(pOutRecordList.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * i);
 						RECORD_FILE_INFO_S tmpRecordFileInfo = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(recordPtr, typeof(RECORD_FILE_INFO_S));
@@ -1687,7 +1673,7 @@ namespace LanraBex.GG.PlayerControl
 						currentPos = newPos;
 						if (this.OnDownloadPos != null)
 						{
-							this.OnDownloadPos(fullFileName, 1.0 * (double)currentPos / (double)fileInfo.FileSize);
+							this.OnDownloadPos(fullFileName, 1.0 * currentPos / fileInfo.FileSize);
 						}
 					}
 					else
@@ -1811,7 +1797,7 @@ namespace LanraBex.GG.PlayerControl
 		//由于海康下载时的视频文件长度问题 需要根据提取的视频片段修改对应的视频片段
 		private long valid_medialens(long lens, TimeSpan oldRange, TimeSpan newRange)
 		{
-			return (long)((double)lens * (newRange.TotalSeconds * 1.0 / oldRange.TotalSeconds));
+			return (long)(lens * (newRange.TotalSeconds / oldRange.TotalSeconds));
 		}
 		//创建XmlNode
 		private XmlNode CreateXmlNode(XmlDocument xmlDoc, string elementName, string innerXml)
@@ -1985,7 +1971,7 @@ namespace LanraBex.GG.PlayerControl
 						}
 						RSP_PAGE_INFO_S retPageInfo = (RSP_PAGE_INFO_S)Marshal.PtrToStructure(pOutPageInfo, typeof(RSP_PAGE_INFO_S));
 						tmp = retPageInfo.ulTotalRowNum;
-						for (int i = 0; (long)i < (long)((ulong)retPageInfo.ulRowNum); i++)
+						for (int i = 0; i < retPageInfo.ulRowNum; i++)
 						{
 							IntPtr recordPtr = new IntPtr(pOutRecordList.ToInt64() + Marshal.SizeOf(typeof(RECORD_FILE_INFO_S)) * i);
 							RECORD_FILE_INFO_S tmpRecordFileInfo = (RECORD_FILE_INFO_S)Marshal.PtrToStructure(recordPtr, typeof(RECORD_FILE_INFO_S));

@@ -127,8 +127,7 @@ namespace LanraBex.GG.PlayerControl
                     int index = maxCol * row + col + 1;
 
                     //顺序摄像机
-                    Control device;
-                    device = CameraManage.CreatePlayer(String.Format("CameraControl{0}{1}", row, col), index);
+                    Control device = CameraManage.CreatePlayer(String.Format("CameraControl{0}{1}", row, col), index);
 
                     tableLayoutPanel1.Controls.Add(device, col, row);
                     AddCache(row, col, device);
@@ -216,15 +215,13 @@ namespace LanraBex.GG.PlayerControl
         {
             if (view == ViewType.MaxView)//切换为最大视图时
             {
-                var speical = SpecialCamera;
-                Grid.SetPosition(speical, 0, 0);
-                Grid.SetMerge(speical, MaxRow, MaxCol);
+                Grid.SetPosition(SpecialCamera, 0, 0);
+                Grid.SetMerge(SpecialCamera, MaxRow, MaxCol);
             }
             else
             {
-                var special = SpecialCamera;
-                Grid.SetPosition(special, top, left);
-                Grid.SetMerge(special, 3, 3);
+                Grid.SetPosition(SpecialCamera, top, left);
+                Grid.SetMerge(SpecialCamera, 3, 3);
             }
         }
 

@@ -271,8 +271,6 @@ namespace LanraBex.GG.PlayerControl
                                 String lostRate = Convert.ToString((float)lostPackets * 100 / receivedPackets);
                                 msg += ",丢包率：" + lostRate + "%";
                             }
-                            msg.ToString();
-
                             LogProvider.LogDebug("摄像机" + CameraCode + "调用GetLostPacketRate" + (getLostPacketRateErrorCode == 0 ? "成功!" + msg : string.Format("失败！错误码:{0}", getLostPacketRateErrorCode)));
                         }));
                     };

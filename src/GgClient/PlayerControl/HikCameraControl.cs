@@ -302,8 +302,7 @@ namespace LanraBex.GG.PlayerControl
                 }
                 LogProvider.LogDebug("正在初始化海康SDK...成功!");
                 LogProvider.LogDebug($"正在登录到海康视频平台...[平台IP:{ConfigProvider.HikRemoteServerIP};平台端口:{ConfigProvider.HikRemoteServerPort}; 平台账号:{ConfigProvider.HikRemoteServerLoginName}; 平台密码:******]");
-                HikLoginInfo hikLoginInfo;
-                hikLoginInfo = new HikLoginInfo();
+                HikLoginInfo hikLoginInfo = new HikLoginInfo();
                 hikLoginInfo.szUserName = ConfigProvider.HikRemoteServerLoginName;
                 hikLoginInfo.szPassword = ConfigProvider.HikRemoteServerPassword;
                 hikLoginInfo.szServerUrl = ConfigProvider.HikRemoteServerIP;
@@ -422,7 +421,7 @@ namespace LanraBex.GG.PlayerControl
 
                 LogProvider.LogDebug("正在向宇视平台申请通道数...");
                 IntPtr cameraHandlePtr = Marshal.AllocHGlobal(64 * Marshal.SizeOf(typeof(PLAY_WND_INFO_S)));
-                startPlayerResult = UniViewSDK.IMOS_StartPlayer(ref loginInfo.stUserLoginIDInfo, (uint)64, cameraHandlePtr);
+                startPlayerResult = UniViewSDK.IMOS_StartPlayer(ref loginInfo.stUserLoginIDInfo, 64, cameraHandlePtr);
                 Marshal.FreeHGlobal(cameraHandlePtr);
                 if (startPlayerResult != 0)
                 {
@@ -1148,7 +1147,7 @@ namespace LanraBex.GG.PlayerControl
 
         private long valid_medialens(long lens, TimeSpan oldRange, TimeSpan newRange)
         {
-            return (long)(lens * ((newRange.TotalSeconds * 1.0) / oldRange.TotalSeconds));
+            return (long)(lens * (newRange.TotalSeconds / oldRange.TotalSeconds));
         }
 
         private XmlNode CreateXmlNode(XmlDocument xmlDoc, string elementName, string innerXml)
@@ -2285,8 +2284,7 @@ namespace LanraBex.GG.PlayerControl
             {
                 return;
             }
-            var result = CheckIsHikCamera(CameraCode);
-            if (!result)
+            if (!CheckIsHikCamera(CameraCode))
             {
                 IntPtr ptr = Marshal.AllocHGlobal(64);
                 LoginResultWithUni loginResult = GetCurrentLoginInfoWithUni(currentCameraCatetory);
