@@ -1508,9 +1508,7 @@ namespace LanraBex.GG.PlayerControl
 					SetCurrentUserLoginIDWithUni(category, tmpLoginID);
 					if (retVal != 0)
 					{
-						Marshal.FreeHGlobal(pOutRecordList);
-						Marshal.FreeHGlobal(pOutPageInfo);
-						return retList;
+						break;
 					}
 					RSP_PAGE_INFO_S retPageInfo = (RSP_PAGE_INFO_S)Marshal.PtrToStructure(pOutPageInfo, typeof(RSP_PAGE_INFO_S));
 					tmp = retPageInfo.ulTotalRowNum;
@@ -1965,9 +1963,7 @@ namespace LanraBex.GG.PlayerControl
 						if (ulRet != 0)
 						{
 							LogProvider.LogDebug(string.Format("向宇视平台查询摄像机:{0}从{1:yyyy-MM-dd HH:mm:ss}至{2:yyyy-MM-dd HH:mm:ss}的远程回远视频失败! 失败原因是:系统未登录到宇视视频平台! 错误代码为:{3}", cameraCode, startTime, endTime, ulRet), null);
-							Marshal.FreeHGlobal(pOutRecordList);
-							Marshal.FreeHGlobal(pOutPageInfo);
-							return retList;
+							break;
 						}
 						RSP_PAGE_INFO_S retPageInfo = (RSP_PAGE_INFO_S)Marshal.PtrToStructure(pOutPageInfo, typeof(RSP_PAGE_INFO_S));
 						tmp = retPageInfo.ulTotalRowNum;

@@ -510,9 +510,7 @@ namespace LanraBex.GG.PlayerControl
 
                         LogProvider.LogDebug($"向宇视平台查询摄像机:{cameraCode}从{startTime:yyyy-MM-dd HH:mm:ss}至{endTime:yyyy-MM-dd HH:mm:ss}的远程回远视频失败! 失败原因是:系统未登录到宇视视频平台! 错误代码为:{ret}");
 
-                        Marshal.FreeHGlobal(recordFileInfos);
-                        Marshal.FreeHGlobal(resultPageInfo);
-                        return result;
+                        break;
                     }
 
                     RSP_PAGE_INFO_S rspPageInfo = (RSP_PAGE_INFO_S)Marshal.PtrToStructure(resultPageInfo, typeof(RSP_PAGE_INFO_S));
@@ -1992,9 +1990,7 @@ namespace LanraBex.GG.PlayerControl
 
                     if (ret != 0)
                     {
-                        Marshal.FreeHGlobal(recordFileInfos);
-                        Marshal.FreeHGlobal(resultPageInfo);
-                        return result;
+                        break;
                     }
 
                     RSP_PAGE_INFO_S rspPageInfo = (RSP_PAGE_INFO_S)Marshal.PtrToStructure(resultPageInfo, typeof(RSP_PAGE_INFO_S));
